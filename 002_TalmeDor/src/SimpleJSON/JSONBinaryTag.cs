@@ -1,0 +1,16 @@
+namespace TalmeDor.SimpleJSON
+{
+	/// <summary>
+	/// Values start at 1, and changing a number changes which node type that tag means.
+	/// </summary>
+	public enum JSONBinaryTag
+	{
+		Array = 1,
+		Class = 2,
+		Value = 3,
+		IntValue = 4,
+		DoubleValue = 5,
+		BoolValue = 6,
+		FloatValue = 7,
+	}
+}
