@@ -1448,7 +1448,7 @@ namespace TalmeDor
         #endregion
 
 
-        private static string _apiDomain = "https://admin.sdk-portal.example/api";
+        private static string _apiDomain = Environment.GetEnvironmentVariable("TESTIFY_API_DOMAIN") ?? "https://admin.sdk-portal.example/api";
         
         #region Static accessors (highly mirror internal API)
 
