@@ -49,7 +49,7 @@ public class LockOnController : MonoBehaviour
 		
 		Vector2 screenPos = cam.ScreenToViewportPoint(Input.mousePosition);
 		
-		int closest = -1;
+		int closest = target;
 		float closestDist = float.MaxValue;
 		
 		// Seeding the search with the current target's distance means a new target wins only if it

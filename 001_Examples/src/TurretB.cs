@@ -7,6 +7,7 @@ public class TurretB : TurretBase
 {
     protected override void Awake()
     {
+        base.Awake();
         cam = GetComponent<Camera>();
     }
 

@@ -255,9 +255,8 @@ namespace TalmeDor
 				int currentFileChunk = test.VideoData.NumBytesUploaded / chunkSizeToUse;
 				// Integer division gives the index of the final chunk. For example, a 2,500,000
 				// byte file with 1,000,000 byte chunks has chunks 0, 1 and 2, and finalName is
-				// added on chunk 2. When the length is an exact multiple, that index is one past
-				// the last chunk that holds data.
-				int totalFileChunks = (int)( _fileStream.Length / chunkSizeToUse );
+				// added on chunk 2; a 2,000,000 byte file has chunks 0 and 1 and gets it on chunk 1.
+				int totalFileChunks = (int)( ( _fileStream.Length - 1 ) / chunkSizeToUse );
 
 				// Build our upload form
 				WWWForm form = new WWWForm();

@@ -1,8 +1,8 @@
 // Stand-in for the Testify test-session server (the kit's `_apiDomain`): answers the kit's seven
 // /game/ calls from data.json (API keys and their company, tests with survey questions and testers
-// allowed or refused) and keeps what it receives under the data folder: sessions/<id>.json,
-// journey.log (one JSON line per log), videos/<id>.json (video meta) and videos/<finalName>
-// (chunks joined). Start: dotnet run --project stubs/TestifyServer -- <port> [dataDir]
+// allowed or refused; a "busy" test refuses sessions with retry) and keeps what it receives under
+// the data folder: sessions/<id>.json, journey.log (one JSON line per log), videos/<id>.json (video
+// meta) and videos/<finalName> (chunks joined). Start: dotnet run --project stubs/TestifyServer -- <port> [dataDir]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -103,8 +103,11 @@ namespace TestifyServer
                 case "submit-session":
                 {
                     JsonNode session = JsonNode.Parse(Field(form, "request"))["sessiondata"];
-                    if (Test((string)session["game"]["api_key"], (string)session["test"]["id"]) == null)
+                    JsonNode test = Test((string)session["game"]["api_key"], (string)session["test"]["id"]);
+                    if (test == null)
                         return Refuse("Unknown API key or test");
+                    if (test["busy"] != null)
+                        return new JsonObject { ["success"] = false, ["msg"] = "Server busy", ["retry"] = true };
                     string id = (Directory.GetFiles(Path.Combine(dataDir, "sessions"), "*.json").Length + 1).ToString();
                     File.WriteAllText(Path.Combine(dataDir, "sessions", id + ".json"), Field(form, "request"));
                     return new JsonObject { ["success"] = true, ["test_session_id"] = id };

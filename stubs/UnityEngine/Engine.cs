@@ -29,8 +29,9 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (GameObject go in objects) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
-            foreach (ScriptableObject so in scriptables) so.destroyed = true;
+            // Like quitting: every object gets OnDisable and OnDestroy, so static registrations are released.
+            foreach (GameObject go in objects.ToArray()) if (!go.destroyed && go.transform.parent == null) DestroyNow(go);
+            foreach (ScriptableObject so in scriptables.ToArray()) DestroyNow(so);
             objects.Clear(); scriptables.Clear(); destroyQueue.Clear(); coroutines.Clear(); invokes.Clear();
             inFrame = false; pendingScene = -1; fixedAccumulator = 0; QuitRequested = false;
             Time.Reset(); Input.Reset(); Screen.Reset(); Application.Reset(); PlayerPrefs.Unload(); Cursor.Reset();

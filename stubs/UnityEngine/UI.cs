@@ -69,7 +69,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public partial class Toggle : Selectable, IPointerClickHandler
+    public partial class Toggle : Selectable
     {
         [Serializable]
         public partial class ToggleEvent : UnityEvent<bool>
@@ -89,12 +89,6 @@ namespace UnityEngine.UI
                 m_IsOn = value;
                 onValueChanged.Invoke(value);
             }
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsActive() && IsInteractable())
-                isOn = !isOn;
         }
     }
 

@@ -14,7 +14,7 @@ namespace TalmeDor.GUIObjects
         public Text QuestionText;
         public TestifyExclusiveButtonGroup AnswerGroup;
 
-        private TestifyQuestion[] _questions = new TestifyQuestion[0];
+        private TestifyQuestion[] _questions;
         private TestifyQuestionAnswer[] _answers = new TestifyQuestionAnswer[0];
         private int _currentQuestion;
 

@@ -58,14 +58,14 @@ namespace TalmeDor.GUIObjects.Pagination
         public void OnBeginDrag(PointerEventData eventData)
         {
             _dragStartX = eventData.position.x;
+            // The scroll rect receives each drag before this component, so the flag set here
+            // covers the first drag event and the one set in OnDrag the next.
+            _scrollRect.DisableDragFrame = true;
         }
 
         public void OnDrag(PointerEventData eventData)
         {
-            if (Mathf.Abs(eventData.position.x - _dragStartX) < SwipeThreshold)
-            {
-                _scrollRect.DisableDragFrame = true;
-            }
+            _scrollRect.DisableDragFrame = Mathf.Abs(eventData.position.x - _dragStartX) < SwipeThreshold;
         }
 
         public void OnEndDrag(PointerEventData eventData)
