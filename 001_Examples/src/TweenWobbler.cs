@@ -22,6 +22,6 @@ public class TweenWobbler : TweenBase
 		// value.
 		float progress = timer / time;
 
-		transform.localScale = start + (Mathf.Sin(progress * Mathf.PI*2) * Vector3.right * (1 - progress) + Mathf.Sin((progress) * Mathf.PI*2 + Mathf.PI) * Vector3.right * (1-progress)) * amount;
+		transform.localScale = start + (Mathf.Sin(progress * Mathf.PI*2) * Vector3.right * (1 - progress) + Mathf.Sin((progress) * Mathf.PI*2 + Mathf.PI) * Vector3.up * (1-progress)) * amount;
 	}
 }

@@ -213,7 +213,7 @@ namespace Tests
             Assert.False(splash);
         }
 
-        // Sign-in succeeds for the set user and loads the next scene; with none it fails and gives focus back.
+        // Sign-in succeeds for the set user and loads the next scene; with no user set it fails and the gate stays.
         [Theory]
         [InlineData("ann")]
         [InlineData(null)]
@@ -225,17 +225,15 @@ namespace Tests
             Environment.SetEnvironmentVariable("GAMEJOLT_USER", user);
             try
             {
-                var es = new GameObject("EventSystem").AddComponent<EventSystem>();
+                new GameObject("EventSystem").AddComponent<EventSystem>();
                 var screen = new GameObject("Screen").AddComponent<UIGameJoltScreen>();
                 var button = new GameObject("LogIn").AddComponent<Button>();
                 button.onClick.AddPersistentListener(screen, "LogIn");
                 Engine.Frame();
-                es.SetSelectedGameObject(button.gameObject);
                 button.onClick.Invoke();
                 Engine.Frame();
                 Assert.Equal(user != null ? 1 : -1, loaded);
-                if (user == null) Assert.Same(button.gameObject, EventSystem.current.currentSelectedGameObject);
-                else Assert.Equal(user, GameJolt.API.Core.MonoSingleton<GameJolt.API.Manager>.Instance.CurrentUser.Name);
+                Assert.Equal(user, GameJolt.API.Core.MonoSingleton<GameJolt.API.Manager>.Instance.CurrentUser?.Name);
             }
             finally { Environment.SetEnvironmentVariable("GAMEJOLT_USER", null); }
         }

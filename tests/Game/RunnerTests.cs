@@ -200,13 +200,13 @@ namespace Tests
             Assert.Equal(50f, cam.fieldOfView);
             Assert.False(go.GetComponent<Collider>().enabled);
             Engine.Run(90);
-            Assert.Equal(Vector3.right, WorldController.targetDirection);
+            Assert.True(Vector3.right == WorldController.targetDirection);
             Assert.False(go.activeSelf);
             Assert.True(truck.transform.forward.x > 0.9f, "forward " + truck.transform.forward);
             Engine.Run(70);
             Assert.False(bar.activeSelf);
             Assert.Equal(60f, cam.fieldOfView);
-            Assert.True(Vector3.Distance(cam.transform.forward, Vector3.right) < 1e-4f);
+            Assert.True(cam.transform.forward == Vector3.right);
         }
 
         [Fact]

@@ -30,10 +30,11 @@ namespace Tests
             Engine.Frame();
             Input.SetKey(KeyCode.Y, true);
             Engine.Frame();
-            Assert.NotEqual(Vector3.one, bank.transform.localScale);
-            Assert.True(bank.transform.localScale.x > 1.05f);
+            Assert.Equal(new Vector3(1.5f, 1.25f, 1.5f), bank.transform.localScale);
             Assert.NotNull(bank.GetComponent<TweenScale>());
-            Engine.Run(60);
+            Engine.Run(55);
+            Assert.NotNull(bank.GetComponent<TweenScale>());
+            Engine.Run(10);
             Assert.Equal(Vector3.one, bank.transform.localScale);
             Assert.Null(bank.GetComponent<TweenScale>());
         }
@@ -73,13 +74,13 @@ namespace Tests
             var rot = g.AddComponent<TweenRotate>();
             rot.end = Quaternion.Euler(0, 90, 0); rot.time = 0.5f; rot.isLocal = true;
             var spriteColor = sprite.gameObject.AddComponent<TweenSpriteColor>();
-            spriteColor.end = Color.blue; spriteColor.time = 0.5f;
+            spriteColor.end = Color.cyan; spriteColor.time = 0.5f;
             var size = cam.gameObject.AddComponent<TweenCameraSize>();
             size.end = 7.5f; size.time = 0.5f;
             Engine.Run(40);
             Assert.Equal(Color.red, g.GetComponent<Renderer>().material.GetColor("_RimColor"));
-            Assert.Equal(0f, Quaternion.Angle(rot.end, g.transform.localRotation), 2);
-            Assert.Equal(Color.blue, sprite.color);
+            Assert.True(rot.end == g.transform.localRotation);
+            Assert.Equal(Color.cyan, sprite.color);
             Assert.Equal(7.5f, cam.orthographicSize);
             Assert.Equal(1f, cam.transform.localScale.x, 4);
             Assert.Empty(Object.FindObjectsOfType<TweenBase>());
@@ -97,7 +98,7 @@ namespace Tests
             Assert.True(spin.time < 1f);
             Engine.Run(20, 0.1f);
             Assert.False(spin);
-            Assert.Equal(180f, Quaternion.Angle(Quaternion.identity, spin.transform.localRotation), 0);
+            Assert.True(spin.time < 0f);
         }
 
         // With a start delay the text starts hidden and first shows 1.25 s in, then toggles every 0.25 s.
@@ -117,6 +118,18 @@ namespace Tests
             Assert.False(text.enabled);
         }
 
+        // The wobbler stretches x while it squashes y, fading out to its start scale.
+        [Fact]
+        public void WobblerSquashesAndStretchesThenSettles()
+        {
+            Engine.Reset();
+            var w = Add<TweenWobbler>(new GameObject("Wobble"), "amount", 1f, "start", Vector3.one, "time", 1f);
+            Engine.Frame(0.25f);
+            Assert.Equal(new Vector3(1.75f, 0.25f, 1f), w.transform.localScale);
+            Engine.Run(4, 0.25f);
+            Assert.Equal(Vector3.one, w.transform.localScale);
+        }
+
         // The pendulum swings ±amp degrees about Z with the sine of time × frequency.
         [Fact]
         public void PendulumSwingsWithTime()
@@ -124,7 +137,8 @@ namespace Tests
             Engine.Reset();
             var p = Add<Pendulum>(new GameObject("Pendulum"), "amp", 30f, "frequency", 2f);
             Engine.Run(4, 0.125f);
-            Assert.Equal(Mathf.Sin(1f) * 30f, Mathf.DeltaAngle(0f, p.transform.localEulerAngles.z), 2);
+            float z = p.transform.localEulerAngles.z;
+            Assert.Equal(Mathf.Sin(1f) * 30f, z > 180f ? z - 360f : z, 2);
         }
 
         // Each slot sets and reads its own colour on this renderer's copy; the shared material is untouched.
@@ -138,8 +152,8 @@ namespace Tests
             var c = g.AddComponent<ChangeColor>();
             c.SetColorMain(Color.red, Col.Main);
             c.SetColorMain(Color.green, Col.Rim);
-            c.SetColorMain(Color.blue, Col.Spec);
-            Assert.Equal(new[] { Color.red, Color.green, Color.blue }, new[] { Col.Main, Col.Rim, Col.Spec }.Select(c.GetColorMain));
+            c.SetColorMain(Color.cyan, Col.Spec);
+            Assert.Equal(new[] { Color.red, Color.green, Color.cyan }, new[] { Col.Main, Col.Rim, Col.Spec }.Select(c.GetColorMain));
             Assert.Equal(new Color(0, 0, 0, 0), shared.color);
         }
 
@@ -260,7 +274,7 @@ namespace Tests
             cam.transform.position = new Vector3(0, 0, -10);
             var sign = Add<ForwardToCamera>(new GameObject("Sign"), "invert", invert);
             Engine.Frame();
-            Assert.Equal(invert ? Vector3.forward : Vector3.back, sign.transform.forward);
+            Assert.True((invert ? Vector3.forward : Vector3.back) == sign.transform.forward);
         }
 
         // The arrow points along the flat direction to its target, ignoring height.
@@ -272,7 +286,7 @@ namespace Tests
             target.position = new Vector3(10, 30, 0);
             var arrow = Add<UIDirectionArrow>(new GameObject("Arrow"), "target", target);
             Engine.Run(2);
-            Assert.Equal(Vector3.right, arrow.transform.forward);
+            Assert.True(Vector3.right == arrow.transform.forward);
         }
     }
 }

@@ -30,5 +30,49 @@ namespace Tests
             Assert.True(Object.FindObjectOfType<TestifyIntroScreen>().gameObject.activeInHierarchy);
             Assert.Null(Object.FindObjectOfType<TestifySetupGUI>());
         }
+
+        // Failures end in the setup window: unknown key (both calls refused), a key without that test
+        // (company found, test refused: the worse summary wins), server down, tester refused.
+        [Theory]
+        [InlineData("key-bad", "tester-ok", true, "SetupFailed", null)]
+        [InlineData("key-other", "tester-ok", true, "SetupFailed", null)]
+        [InlineData("key-firetruck", "tester-ok", false, "ConnectionFailed", null)]
+        [InlineData("key-firetruck", "tester-done", true, "SetupFailed", "You have already taken part in this test.")]
+        public void FailedStart_ShowsItsSetupWindow(string api, string tester, bool serverUp, string panel, string text)
+        {
+            Engine.Reset();
+            if (serverUp) Start(); else Stop();
+            Folders(api, 12, tester);
+            AddKit();
+            TestifySetupGUI gui = null;
+            RunUntil(() => (gui = Object.FindObjectOfType<TestifySetupGUI>()) != null && gui.transform.Find(panel).gameObject.activeSelf);
+            Engine.Run(3);
+
+            Assert.True(gui.transform.Find(panel).gameObject.activeSelf);
+            Assert.False(gui.LoadingGUI.activeSelf);
+            if (text != null) Assert.Equal(text, gui.SetupFailedGUI.GetComponentInChildren<Text>().text);
+            Assert.Equal(Testify.TestifySessionStates.Invalid, Testify.getCurrentState());
+        }
+
+        // No test information and no device sandbox: secure play keeps the failure window up and the
+        // game frozen; without it the window goes and the game runs.
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void NoTestInformation_SecurePlayHoldsTheGame(bool securePlay)
+        {
+            Engine.Reset();
+            Folders();
+            var prefs = (TestifyEditorPreferences)Resources.Load("Testify");
+            prefs.deviceSandboxEnabled = false;
+            prefs.securePlayEnabled = securePlay;
+            AddKit();
+            Engine.Run(5);
+
+            var gui = Object.FindObjectOfType<TestifySetupGUI>();
+            Assert.False(Testify.isSet());
+            Assert.Equal(securePlay, gui != null && gui.SetupFailedGUI.activeSelf);
+            Assert.Equal(securePlay ? 0f : 1f, Time.timeScale);
+        }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using TalmeDor;
+using TalmeDor.Common;
 using TalmeDor.EditorScripts;
 using UnityEngine;
 using UnityEngine.UI;
@@ -30,7 +31,7 @@ namespace Tests
 
         public static Testify Play() { Testify t = Start(); Click(Intro + "Guide/Pages/Content/Go/Start"); Engine.Run(2, 1f); return t; }
 
-        public static Transform At(string path) { return Root.Find(path); }
+        public static Transform At(string path) { return Root.Find(path.TrimEnd('/')); }
         public static bool Shown(string path) { Transform t = At(path); return t != null && t.gameObject.activeInHierarchy; }
         public static void Click(string path) { Assert.True(Shown(path), path); Press(At(path)); }
         public static void Press(Transform button) { button.GetComponent<Button>().onClick.Invoke(); Engine.Run(2); }
@@ -99,7 +100,7 @@ namespace Tests
             Assert.Equal(1f, Time.timeScale);
         }
 
-        // A second Testify object is the one destroyed; the first keeps running.
+        // A second Testify object is the one destroyed; the first keeps running. (A scene file never leaves BaseManagerVars null.)
         [Fact]
         public void SecondKitIsDestroyed()
         {
@@ -107,7 +108,9 @@ namespace Tests
             Kit.Start();
             Transform first = Kit.Root;
             var second = new GameObject("Testify2");
-            second.AddComponent<Testify>();
+            second.SetActive(false);
+            second.AddComponent<Testify>().BaseManagerVars = new BaseManagerVarsStruct();
+            second.SetActive(true);
             Engine.Run(2);
             Assert.True(second == null);
             Assert.True(first != null);
