@@ -148,7 +148,7 @@ public class FireTruck : MonoBehaviour
         // second, e.g. 15 to 7 at 5/s takes 1.6 s.
         if(boosting)
         {
-            steerForce = startSteer;
+            steerForce = superTurnForce;
         }
         else
         {

@@ -85,6 +85,7 @@ namespace Tests
             var hatted = people.Where(x => x.transform.GetChild(1).childCount == 1).ToArray();
             Assert.InRange(hatted.Length, 2, 30);
             var p = hatted[0];
+            foreach (var x in people) x.gameObject.SetActive(x == p);
             var hat = p.transform.GetChild(1).GetChild(0);
             var body = p.GetComponent<Rigidbody>();
             p.SendMessage("Splash");

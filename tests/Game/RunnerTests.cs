@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,7 +10,7 @@ namespace Tests
     {
         static void Set(object o, string f, object v) { o.GetType().GetField(f, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, v); }
 
-        // Ground with its top at y = 0; the truck rests on its four corner rays; its collider sits on a child.
+        // Ground with its top at y = 0; the truck rests on its corner rays; its collider sits on a child.
         static Player Truck(float fuel, Vector3 pos, bool correctSteer = false)
         {
             var ground = new GameObject("Ground");
@@ -21,7 +20,6 @@ namespace Tests
             var fuelType = ScriptableObject.CreateInstance<EnergyType>();
             data.Deposit(fuelType, fuel);
             var go = new GameObject("Truck");
-            go.SetActive(false);
             go.transform.position = pos;
             go.AddComponent<Rigidbody>();
             go.AddComponent<Inventory>().data = data;
@@ -40,14 +38,10 @@ namespace Tests
             Set(player, "boostFuel", fuelType);
             Set(player, "springCurve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)));
             Set(player, "forwardSpeed", 30f);
-            Set(player, "reverseSpeed", 15f);
             Set(player, "boostForce", 60f);
             Set(player, "gravity", 0f);
             Set(player, "suspensionForce", 10f);
-            Set(player, "turnUplift", 0f);
-            Set(player, "jumpForce", 5f);
             Set(player, "correctSteer", correctSteer);
-            go.SetActive(true);
             return player;
         }
 
@@ -120,7 +114,7 @@ namespace Tests
             Assert.Equal(grounded, body.velocity.z > 1f);
             Input.SetButton("Jump", true);
             Engine.Frame();
-            Assert.Equal(grounded, body.velocity.y == 5f);
+            Assert.Equal(grounded, body.velocity.y == 20f);
         }
 
         [Fact]
@@ -185,7 +179,6 @@ namespace Tests
             Set(camGo.AddComponent<RailCamera>(), "target", truck.transform);
             camGo.SetActive(true);
             var go = Trigger("Switch", "Untagged", Rest);
-            go.SetActive(false);
             var sw = go.AddComponent<DirectionSwitchTrigger>();
             Transform from = new GameObject("From").transform, to = new GameObject("To").transform, shot = new GameObject("Shot").transform;
             from.position = Rest;
@@ -194,7 +187,6 @@ namespace Tests
             Set(sw, "fromPoint", from);
             Set(sw, "toPoint", to);
             Set(sw, "cinematicCamPoint", shot);
-            go.SetActive(true);
             Engine.Run(3);
             Assert.True(bar.activeSelf);
             Assert.Equal(50f, cam.fieldOfView);

@@ -59,21 +59,7 @@ namespace Tests
         }
 
         [Fact]
-        public void CarsFollowTheLaneNodesAndTurnBackAtTheDeadEnd()
-        {
-            Engine.Reset();
-            var n = Road();
-            var car = Car(n[0].position, null);
-            Engine.Run(60);
-            Assert.InRange(car.transform.position.z, 45f, 55f);
-            Assert.True(car.transform.forward.z > 0.9f);
-            Engine.Run(30);
-            Assert.InRange(car.transform.position.z, 38f, 52f);
-            Assert.True(car.transform.forward.z < -0.9f);
-        }
-
-        [Fact]
-        public void CarsWaitBehindACarInFront()
+        public void CarsWaitBehindACarThenFollowTheLaneNodesAndTurnBackAtTheDeadEnd()
         {
             Engine.Reset();
             var n = Road();
@@ -82,8 +68,12 @@ namespace Tests
             Engine.Run(30);
             Assert.Equal(0f, car.transform.position.z);
             stopped.SetActive(false);
+            Engine.Run(60);
+            Assert.InRange(car.transform.position.z, 45f, 55f);
+            Assert.True(car.transform.forward.z > 0.9f);
             Engine.Run(30);
-            Assert.True(car.transform.position.z > 5f);
+            Assert.InRange(car.transform.position.z, 38f, 52f);
+            Assert.True(car.transform.forward.z < -0.9f);
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -8,12 +7,7 @@ namespace Tests
 {
     public class TurretTests
     {
-        static void Set(object o, string f, object v)
-        {
-            var t = o.GetType();
-            while (t.GetField(f, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null) t = t.BaseType;
-            t.GetField(f, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, v);
-        }
+        static void Set(object o, string f, object v) { o.GetType().GetField(f, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, v); }
 
         static PrefabManager Prefabs()
         {
@@ -204,10 +198,7 @@ namespace Tests
         {
             Engine.Reset();
             var cam = new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-            var go = new GameObject("LockOn");
-            go.SetActive(false);
-            Set(go.AddComponent<LockOnController>(), "cam", cam);
-            go.SetActive(true);
+            Set(new GameObject("LockOn").AddComponent<LockOnController>(), "cam", cam);
             Transform a = new GameObject("A").transform, b = new GameObject("B").transform;
             a.position = new Vector3(0, 0, 10);
             b.position = new Vector3(2, 0, 10);
