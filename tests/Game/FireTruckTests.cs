@@ -180,5 +180,36 @@ namespace Tests
             Assert.Equal(speed, rb.velocity.y, 3);
             Assert.Equal(wheelY, wheel.transform.position.y, 3);
         }
+
+        [Fact]
+        public void AmplifyGravity_Adds_Gravity_Only_With_A_Body()
+        {
+            Engine.Reset();
+            var rb = new GameObject("Falling").AddComponent<Rigidbody>();
+            rb.gameObject.AddComponent<AmplifyGravity>();
+            var lone = new GameObject("Lone").AddComponent<AmplifyGravity>();
+            Assert.False(lone.enabled);
+            Engine.Frame(0.02f);
+            Assert.Equal(-9.81f * 2f * 0.02f, rb.velocity.y, 3);
+        }
+
+        [Fact]
+        public void AdjustCenterOfMass_Uses_The_Collider_Bottom_Until_A_Body_Hits()
+        {
+            Engine.Reset();
+            var car = new GameObject("Car");
+            car.SetActive(false);
+            var rb = car.AddComponent<Rigidbody>();
+            rb.useGravity = false;
+            car.AddComponent<BoxCollider>().size = new Vector3(2, 1, 4);
+            Set(car.AddComponent<AdjustCenterOfMass>(), "useColliderBottom", true);
+            car.SetActive(true);
+            Assert.Equal(new Vector3(0, -0.5f, 0), rb.centerOfMass);
+            var ball = new GameObject("Ball");
+            ball.AddComponent<Rigidbody>().useGravity = false;
+            ball.AddComponent<SphereCollider>();
+            Engine.Frame(0.02f);
+            Assert.Equal(Vector3.zero, rb.centerOfMass);
+        }
     }
 }

@@ -103,6 +103,7 @@ namespace Tests
         {
             Engine.Reset();
             PlayerPrefs.DeleteAll();
+            string user = Environment.GetEnvironmentVariable("GAMEJOLT_USER");
             try
             {
                 Environment.SetEnvironmentVariable("GAMEJOLT_USER", "Ann");
@@ -130,7 +131,7 @@ namespace Tests
             }
             finally
             {
-                Environment.SetEnvironmentVariable("GAMEJOLT_USER", null);
+                Environment.SetEnvironmentVariable("GAMEJOLT_USER", user);
             }
         }
 

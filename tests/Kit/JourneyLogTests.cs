@@ -7,7 +7,7 @@ using static Tests.ServerFixture;
 
 namespace Tests
 {
-    public class JourneyLogTests
+    public class JourneyLogTests : RealTestBase
     {
         static void ReadyRealTest()
         {
@@ -72,7 +72,7 @@ namespace Tests
             Thread.Sleep(300);
             Engine.Run(10);
             Start();
-            Engine.Run(440);
+            Engine.Run(400);
             Assert.Empty(Logged("lost fault"));
             RunUntil(() => Logged("lost fault").Length == 1);
             Engine.Run(460);

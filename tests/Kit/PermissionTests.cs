@@ -9,7 +9,7 @@ using static Tests.ServerFixture;
 
 namespace Tests
 {
-    public class PermissionTests
+    public class PermissionTests : RealTestBase
     {
         // A real test whose recorder cannot start: back to ready, the failure logged, the permission window shown.
         [Fact]
@@ -22,15 +22,8 @@ namespace Tests
             RunUntil(() => Testify.getCurrentState() == Testify.TestifySessionStates.ready);
             Engine.Run(2);
             Environment.SetEnvironmentVariable("TESTIFY_RECORDER", null);
-            try
-            {
-                Click(Object.FindObjectOfType<TestifyIntroScreen>(), "Guide/Pages/Content/Go/Start");
-                Engine.Run(2);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("TESTIFY_RECORDER", Recorder);
-            }
+            Click(Object.FindObjectOfType<TestifyIntroScreen>(), "Guide/Pages/Content/Go/Start");
+            Engine.Run(2);
 
             var window = Object.FindObjectOfType<TestifyPermissionGUI>();
             Assert.Equal(Testify.TestifySessionStates.ready, Testify.getCurrentState());

@@ -8,7 +8,7 @@ using static Tests.ServerFixture;
 
 namespace Tests
 {
-    public class RealStartTests
+    public class RealStartTests : RealTestBase
     {
         // A setup file and the server: company and test with its survey downloaded, session validated, ready.
         [Fact]

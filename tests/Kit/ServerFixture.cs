@@ -14,6 +14,17 @@ using Xunit;
 
 namespace Tests
 {
+    // Base of the real-test classes: afterwards the player folders hold no setup file and the settings are back.
+    public abstract class RealTestBase : IDisposable
+    {
+        public void Dispose()
+        {
+            ServerFixture.Folders();
+            TestifyUploadManager.DesktopNumBytesPerChunk = 8000000;
+            Environment.SetEnvironmentVariable("TESTIFY_RECORDER", ServerFixture.Recorder);
+        }
+    }
+
     // The server stand-in on one loopback port for the whole run (the kit reads its address once),
     // started afresh (new data folder) by each test that needs it; plus the real-test scene helpers.
     public static class ServerFixture

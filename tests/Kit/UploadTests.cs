@@ -13,7 +13,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-    public class UploadTests
+    public class UploadTests : RealTestBase
     {
         // A real test played from the intro button to the mailing prompt: recorded, rated 4, survey answered 0 then 2.
         static TestifySubmissionGUI PlayToMailing(int test)
@@ -50,21 +50,15 @@ namespace Tests
             TestifyUploadManager.UploadedVideoChunkDel progress = b => { chunks++; bytes += b; };
             TestifyUploadManager.UploadedChunkEvent += progress;
             TestifyUploadManager.DesktopNumBytesPerChunk = 3000;
-            try
-            {
-                var submission = PlayToMailing(12);
-                Click(submission, "Mailing/Prompt/No");
-                RunUntil(() => submission.SubmittingSurveyOverlayPanel.SuccessPanel.activeSelf);
-            }
-            finally
-            {
-                TestifyUploadManager.UploadedChunkEvent -= progress;
-                TestifyUploadManager.DesktopNumBytesPerChunk = 8000000;
-            }
+            var submission = PlayToMailing(12);
+            Click(submission, "Mailing/Prompt/No");
+            RunUntil(() => submission.SubmittingSurveyOverlayPanel.SuccessPanel.activeSelf);
+            TestifyUploadManager.UploadedChunkEvent -= progress;
 
             var session = JsonNode.Parse(File.ReadAllText(Stored("sessions/1.json")))["sessiondata"];
             Assert.Equal("4", (string)session["user_data"]["game_rating"]);
-            Assert.Equal("102:2", (string)session["user_feedback"]["survey_answers"]["a1"]["question_id"] + ":" + (string)session["user_feedback"]["survey_answers"]["a1"]["answer"]);
+            var survey = session["user_feedback"]["survey_answers"];
+            Assert.Equal("101:0 102:2", string.Join(" ", new[] { survey["a0"], survey["a1"] }.Select(a => (string)a["question_id"] + ":" + (string)a["answer"])));
             Assert.Equal("1", (string)JsonNode.Parse(File.ReadAllText(Stored("videos/1.json")))["test_session_id"]);
             Assert.True(chunks > 1);
             Assert.Equal(bytes, new FileInfo(Stored("videos/1.mp4")).Length);
@@ -118,19 +112,12 @@ namespace Tests
             store.addOfflineTest(offline);
             store.saveOfflineStore();
             TestifyUploadManager.DesktopNumBytesPerChunk = 1000;
-            try
-            {
-                AddKit();
-                TestifyAutoUploadOffineGUI window = null;
-                RunUntil(() => (window = Object.FindObjectOfType<TestifyAutoUploadOffineGUI>()) != null && !window.UploadingPanel.activeSelf);
-                Assert.Equal(left == 0, window.SuccessPanel.activeSelf);
-                Assert.Equal(left == 1, window.FailPanel.activeSelf);
-            }
-            finally
-            {
-                TestifyUploadManager.DesktopNumBytesPerChunk = 8000000;
-            }
+            AddKit();
+            TestifyAutoUploadOffineGUI window = null;
+            RunUntil(() => (window = Object.FindObjectOfType<TestifyAutoUploadOffineGUI>()) != null && !window.UploadingPanel.activeSelf);
 
+            Assert.Equal(left == 0, window.SuccessPanel.activeSelf);
+            Assert.Equal(left == 1, window.FailPanel.activeSelf);
             Assert.Equal(left, Testify.getNumOfflineTests());
             Assert.Equal(left == 1, File.Exists(video));
             Assert.Equal(videoStored, File.Exists(Stored("videos/1.mp4")) && File.ReadAllBytes(Stored("videos/1.mp4")).SequenceEqual(data));
