@@ -18,6 +18,8 @@ namespace Tests
 
         public static Testify Start()
         {
+            foreach (string old in new[] { Application.dataPath, Application.persistentDataPath })
+                if (Path.GetFileName(old).StartsWith("kit-")) Directory.Delete(old, true);
             Application.dataPath = Fresh();
             Application.persistentDataPath = Fresh();
             var go = new GameObject("Testify");
