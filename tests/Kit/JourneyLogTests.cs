@@ -69,8 +69,7 @@ namespace Tests
             ReadyRealTest();
             Stop();
             Debug.LogError("lost fault");
-            Thread.Sleep(300);
-            Engine.Run(10);
+            for (int i = 0; i < 20; i++) { Thread.Sleep(100); Engine.Frame(); }
             Start();
             Engine.Run(400);
             Assert.Empty(Logged("lost fault"));

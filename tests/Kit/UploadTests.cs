@@ -16,7 +16,7 @@ namespace Tests
     public class UploadTests : RealTestBase
     {
         // A real test played from the intro button to the mailing prompt: recorded, rated 4, survey answered 0 then 2.
-        static TestifySubmissionGUI PlayToMailing(int test)
+        internal static TestifySubmissionGUI PlayToMailing(int test)
         {
             Folders("key-firetruck", test);
             Testify kit = AddKit();
