@@ -58,7 +58,6 @@ namespace UnityEngine.EventSystems
     public partial class PointerEventData : BaseEventData
     {
         public Vector2 position;
-        public Vector2 delta;
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
@@ -67,11 +66,6 @@ namespace UnityEngine.EventSystems
 
     public interface IEventSystemHandler
     {
-    }
-
-    public interface IPointerClickHandler : IEventSystemHandler
-    {
-        void OnPointerClick(PointerEventData eventData);
     }
 
     public interface IBeginDragHandler : IEventSystemHandler

@@ -377,6 +377,9 @@ namespace UnityEngine
                     Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
                     if (ra == null && rb == null || ra == rb || !a.Overlaps(b))
                         continue;
+                    // Solid contacts need a body that is not kinematic, as in Unity.
+                    if (!a.isTrigger && !b.isTrigger && (ra == null || ra.isKinematic) && (rb == null || rb.isKinematic))
+                        continue;
                     var key = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
                     now[key] = a.isTrigger || b.isTrigger;
                 }

@@ -44,16 +44,9 @@ namespace UnityEngine.UI
 
     public partial class Selectable : UIBehaviour
     {
-        public bool interactable = true;
-
-        public virtual bool IsInteractable()
-        {
-            return interactable;
-        }
     }
 
-    // A click reaches onClick only while the button is active and interactable, as in Unity.
-    public partial class Button : Selectable, IPointerClickHandler
+    public partial class Button : Selectable
     {
         [Serializable]
         public partial class ButtonClickedEvent : UnityEvent
@@ -61,75 +54,24 @@ namespace UnityEngine.UI
         }
 
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsActive() && IsInteractable())
-                onClick.Invoke();
-        }
     }
 
     public partial class Toggle : Selectable
     {
-        [Serializable]
-        public partial class ToggleEvent : UnityEvent<bool>
-        {
-        }
-
-        [SerializeField] bool m_IsOn;
-        public ToggleEvent onValueChanged = new ToggleEvent();
-
-        public bool isOn
-        {
-            get { return m_IsOn; }
-            set
-            {
-                if (m_IsOn == value)
-                    return;
-                m_IsOn = value;
-                onValueChanged.Invoke(value);
-            }
-        }
+        public bool isOn;
     }
 
-    // Setting the value, or a bound, keeps the value within minValue..maxValue and reports a change.
+    // The value is kept within minValue..maxValue.
     public partial class Slider : Selectable
     {
-        [Serializable]
-        public partial class SliderEvent : UnityEvent<float>
-        {
-        }
-
-        [SerializeField] float m_MinValue;
-        [SerializeField] float m_MaxValue = 1f;
+        public float minValue;
+        public float maxValue = 1f;
         [SerializeField] float m_Value;
-        public SliderEvent onValueChanged = new SliderEvent();
-
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set { m_MinValue = value; Set(m_Value); }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set { m_MaxValue = value; Set(m_Value); }
-        }
 
         public virtual float value
         {
             get { return m_Value; }
-            set { Set(value); }
-        }
-
-        void Set(float input)
-        {
-            float newValue = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            if (m_Value == newValue)
-                return;
-            m_Value = newValue;
-            onValueChanged.Invoke(newValue);
+            set { m_Value = Mathf.Clamp(value, minValue, maxValue); }
         }
     }
 
@@ -189,10 +131,6 @@ namespace UnityEngine.UI
     }
 
     public partial class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-    }
-
-    public partial class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
     }
 

@@ -3,8 +3,7 @@ namespace TalmeDor.EditorScripts
     public static class TestifySetter
     {
         /// <summary>
-        /// Set by Testify while the test download is outstanding, so that no other initialisation
-        /// starts meanwhile.
+        /// Set by Testify when it starts the test download; the flag only records that.
         /// </summary>
         public static bool BlockFurtherInits;
     }

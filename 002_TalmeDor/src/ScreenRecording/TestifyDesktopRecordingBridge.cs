@@ -12,7 +12,7 @@ namespace TalmeDor.ScreenRecording
     /// Records on desktop players through the outside recording program, whose command line is
     /// the TESTIFY_RECORDER setting; the output file is added as its last argument. The program
     /// prints "recording" once it writes the file and stops when its standard input closes. The
-    /// start fails when the setting is missing or the program does not answer.
+    /// start fails when the setting is missing or the program ends without that answer.
     /// </summary>
     public class TestifyDesktopRecordingBridge : MonoBehaviour, ITestifyRecordingClient
     {
