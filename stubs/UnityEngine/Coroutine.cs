@@ -25,8 +25,6 @@ namespace UnityEngine
 
     public sealed partial class WaitForEndOfFrame : YieldInstruction { }
 
-    public sealed partial class WaitForFixedUpdate : YieldInstruction { }
-
     public abstract partial class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }

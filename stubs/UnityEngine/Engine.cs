@@ -55,7 +55,6 @@ namespace UnityEngine
                 fixedAccumulator -= Time.fixedDeltaTime;
                 Time.BeginFixed();
                 Broadcast("FixedUpdate");
-                ResumeCoroutines(c => c.wait is WaitForFixedUpdate);
                 Physics.Step();
                 Time.EndFixed(frameDelta);
                 StartPass();
@@ -64,7 +63,7 @@ namespace UnityEngine
             RunInvokes();
             ResumeCoroutines(c => c.wait switch
             {
-                WaitForFixedUpdate or WaitForEndOfFrame => false,
+                WaitForEndOfFrame => false,
                 WaitForSeconds => c.frame < Time.frameCount && Time.time >= c.until,
                 Coroutine n => n.done,
                 CustomYieldInstruction y => !y.keepWaiting,
@@ -90,7 +89,7 @@ namespace UnityEngine
             foreach (Transform child in go.transform.children.ToArray())
                 foreach (GameObject g in Hierarchy(child.gameObject)) yield return g;
         }
-        static IEnumerable<Component> LiveComponents()
+        internal static IEnumerable<Component> LiveComponents()
         {
             foreach (GameObject go in LiveObjects())
                 if (go.Live)

@@ -15,7 +15,6 @@ namespace UnityEngine
         static bool inFixed;
 
         public static float time { get { return (float)(inFixed ? fixedTimeField : timeField); } }
-        public static float fixedTime { get { return (float)fixedTimeField; } }
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get { return (float)unscaledTimeField; } }
         public static float unscaledDeltaTime { get; private set; }
@@ -50,7 +49,7 @@ namespace UnityEngine
     public static partial class Input
     {
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-        static HashSet<string> held = new HashSet<string>(), heldLastFrame = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>();
+        static HashSet<string> held = new HashSet<string>(), heldLastFrame = new HashSet<string>(), down = new HashSet<string>();
 
         public static Vector3 mousePosition { get; set; }
         public static Vector3 acceleration { get; set; }
@@ -58,30 +57,23 @@ namespace UnityEngine
         public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
         public static void SetButton(string buttonName, bool pressed) { Set("b:" + buttonName, pressed); }
         public static void SetKey(KeyCode key, bool pressed) { Set("k:" + key, pressed); }
-        public static void SetMouseButton(int button, bool pressed) { Set("m:" + button, pressed); }
         static void Set(string id, bool pressed) { if (pressed) held.Add(id); else held.Remove(id); }
 
         public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float v) ? v : 0f; }
         public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
         public static bool GetButton(string buttonName) { return held.Contains("b:" + buttonName); }
         public static bool GetButtonDown(string buttonName) { return down.Contains("b:" + buttonName); }
-        public static bool GetButtonUp(string buttonName) { return up.Contains("b:" + buttonName); }
         public static bool GetKey(KeyCode key) { return held.Contains("k:" + key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains("k:" + key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains("k:" + key); }
-        public static bool GetMouseButton(int button) { return held.Contains("m:" + button); }
-        public static bool GetMouseButtonDown(int button) { return down.Contains("m:" + button); }
-        public static bool GetMouseButtonUp(int button) { return up.Contains("m:" + button); }
 
         internal static void NextFrame()
         {
             down = new HashSet<string>(held.Except(heldLastFrame));
-            up = new HashSet<string>(heldLastFrame.Except(held));
             heldLastFrame = new HashSet<string>(held);
         }
         internal static void Reset()
         {
-            axes.Clear(); held.Clear(); heldLastFrame.Clear(); down.Clear(); up.Clear();
+            axes.Clear(); held.Clear(); heldLastFrame.Clear(); down.Clear();
             mousePosition = Vector3.zero; acceleration = Vector3.zero;
         }
     }
@@ -117,8 +109,7 @@ namespace UnityEngine
         // The player closes: scripts get OnApplicationQuit, preferences are written, the host stops.
         public static void Quit()
         {
-            foreach (GameObject go in Engine.LiveObjects())
-                foreach (Component c in go.components.ToArray()) if (go.Live) Engine.Send(c, "OnApplicationQuit");
+            foreach (Component c in Engine.LiveComponents()) Engine.Send(c, "OnApplicationQuit");
             PlayerPrefs.Save();
             Engine.QuitRequested = true;
         }
@@ -137,11 +128,8 @@ namespace UnityEngine
     public static partial class Debug
     {
         public static void Log(object message) { Write(LogType.Log, message); }
-        public static void Log(object message, Object context) { Write(LogType.Log, message); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
         public static void LogError(object message) { Write(LogType.Error, message); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
         public static void LogException(Exception exception)
         {
             Console.WriteLine(exception);
@@ -208,20 +196,14 @@ namespace UnityEngine
         static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
 
         public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-        public static void DeleteKey(string key) { Prefs.Remove(key); }
         public static void DeleteAll() { Prefs.Clear(); }
         public static void Save() { if (prefs != null) File.WriteAllText(FilePath, JsonSerializer.Serialize(prefs)); }
 
         public static void SetInt(string key, int value) { Prefs[key] = JsonSerializer.SerializeToElement(value); }
-        public static void SetFloat(string key, float value) { Prefs[key] = JsonSerializer.SerializeToElement(value + 0.0); }
         public static void SetString(string key, string value) { Prefs[key] = JsonSerializer.SerializeToElement(value); }
         public static int GetInt(string key, int defaultValue = 0)
         {
             return Prefs.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int v) ? v : defaultValue;
-        }
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Prefs.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? (float)e.GetDouble() : defaultValue;
         }
         public static string GetString(string key, string defaultValue = "")
         {

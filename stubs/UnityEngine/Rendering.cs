@@ -57,23 +57,8 @@ namespace UnityEngine
         public Color GetColor(string name) => colors.TryGetValue(name, out Color c) ? c : default;
     }
 
-    public partial class Texture : Object
-    {
-        public int width, height;
-    }
-
-    public partial class Texture2D : Texture
-    {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-    }
-
     public partial class Sprite : Object
     {
-        public Texture2D texture;
-        public Rect rect;
-        public Vector2 pivot;
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, pivot = pivot };
     }
 
     public partial class Mesh : Object

@@ -65,14 +65,10 @@ namespace UnityEngine
         string responseText = "";
         string responseError;
 
-        public WWW(string url) : this(url, null)
-        {
-        }
-
         public WWW(string url, WWWForm form)
         {
             this.url = url;
-            HttpContent content = form == null ? null : form.Content();
+            HttpContent content = form.Content();
             Task.Run(() => Send(content));
         }
 
@@ -80,7 +76,7 @@ namespace UnityEngine
         {
             try
             {
-                HttpRequestMessage request = new HttpRequestMessage(content == null ? HttpMethod.Get : HttpMethod.Post, url) { Content = content };
+                HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, url) { Content = content };
                 using (HttpResponseMessage response = await client.SendAsync(request, cancel.Token))
                 {
                     responseText = await response.Content.ReadAsStringAsync(cancel.Token);
