@@ -20,11 +20,6 @@ namespace TalmeDor.SimpleJSON
 		{
 		}
 
-		public void Add(JSONNode aItem)
-		{
-			Add(null, aItem);
-		}
-
 		public virtual int AsInt
 		{
 			get
