@@ -9,15 +9,6 @@ namespace Tests
 {
     public class JourneyLogTests : RealTestBase
     {
-        static void ReadyRealTest()
-        {
-            Engine.Reset();
-            Start();
-            Folders("key-firetruck");
-            AddKit();
-            RunUntil(() => Testify.getCurrentState() == Testify.TestifySessionStates.ready);
-        }
-
         static string[] Logged(string condition)
         {
             return Journey().Where(j => j.info != null && j.info.Contains("CONDITION: " + condition + " STACK")).Select(j => j.info).ToArray();

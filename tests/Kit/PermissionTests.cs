@@ -15,11 +15,7 @@ namespace Tests
         [Fact]
         public void FailedRecordingStart_ShowsPermissionWindow()
         {
-            Engine.Reset();
-            Start();
-            Folders("key-firetruck");
-            AddKit();
-            RunUntil(() => Testify.getCurrentState() == Testify.TestifySessionStates.ready);
+            ReadyRealTest();
             Engine.Run(2);
             Environment.SetEnvironmentVariable("TESTIFY_RECORDER", null);
             Click(Object.FindObjectOfType<TestifyIntroScreen>(), "Guide/Pages/Content/Go/Start");

@@ -23,11 +23,7 @@ namespace Tests
         [Fact]
         public void QuitDuringRecording_DeletesRecordingAndReturnsToReady()
         {
-            Engine.Reset();
-            Start();
-            Folders("key-firetruck");
-            AddKit();
-            RunUntil(() => Testify.getCurrentState() == Testify.TestifySessionStates.ready);
+            ReadyRealTest();
             Engine.Run(2);
             Click(Object.FindObjectOfType<TestifyIntroScreen>(), "Guide/Pages/Content/Go/Start");
             Assert.Single(Recordings());

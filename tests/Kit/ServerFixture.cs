@@ -91,6 +91,16 @@ namespace Tests
 
         public static Testify AddKit() { return new GameObject("Testify").AddComponent<Testify>(); }
 
+        // A fresh world with the server up and a real test's kit started to ready.
+        public static void ReadyRealTest()
+        {
+            Engine.Reset();
+            Start();
+            Folders("key-firetruck");
+            AddKit();
+            RunUntil(() => Testify.getCurrentState() == Testify.TestifySessionStates.ready);
+        }
+
         public static void RunUntil(Func<bool> done, double seconds = 20)
         {
             var watch = Stopwatch.StartNew();
