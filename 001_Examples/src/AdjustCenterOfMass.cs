@@ -16,7 +16,7 @@ public class AdjustCenterOfMass : MonoBehaviour
 		rigidbody = GetComponent<Rigidbody>();
 		if(useColliderBottom)
 		{
-			rigidbody.centerOfMass = new Vector3(0, GetComponent<Collider>().bounds.min.y, 0);
+			rigidbody.centerOfMass = new Vector3(0, transform.InverseTransformPoint(GetComponent<Collider>().bounds.min).y, 0);
 		}
 		else
 		{

@@ -24,10 +24,9 @@ public class AmmoType : ScriptableObject
                 return;
 
             case TravelType.Travel:
-                b.transform.Translate(b.transform.forward * speed * Time.deltaTime, Space.World);
+                // Moves toward the target without passing it, so the bullet lands on it and hits.
+                b.transform.position = Vector3.MoveTowards(b.transform.position, b.hit, speed * Time.deltaTime);
 
-                // Exact equality: a travelling bullet only hits if Translate lands precisely on
-                // the target, otherwise the five-second Destroy in CreateInstance removes it.
                 if (b.transform.position == b.hit)
                 {
                     Hit(b);

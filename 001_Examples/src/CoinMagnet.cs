@@ -15,9 +15,10 @@ public class CoinMagnet : MonoBehaviour
 		{
 			if(!attractList[i])
 			{
-				// Destroyed coins are dropped here, but i is not stepped back, so the entry after
-				// a removed one waits until next frame.
+				// Destroyed coins are dropped here; i-- keeps the shifted next entry from being
+				// skipped.
 				attractList.RemoveAt(i);
+				i--;
 				continue;
 			}
 			

@@ -33,7 +33,7 @@ public class Player : MonoBehaviour
     {
         instance.transform.rotation = direction;
         instance.rigidbody.angularVelocity = Vector3.zero;
-        instance.rigidbody.velocity = direction.eulerAngles * instance.forwardSpeed;
+        instance.rigidbody.velocity = direction * Vector3.forward * instance.forwardSpeed;
     }
 
     public static void SetToTransform(Transform t)

@@ -15,12 +15,12 @@ public class XJunction : NodeBase
     private void Start()
     {
         trafficLight.onDirectionSwitched += CheckDirection;
+        CheckDirection();
     }
 
     private void CheckDirection()
     {
-        // Cached only when the light notifies, so the result stays false until the first switch
-        // event.
+        // Read at Start and again each time the light notifies.
         isGreen = trafficLight.IsFree(direction);
     }
 

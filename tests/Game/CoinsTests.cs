@@ -133,9 +133,15 @@ namespace Tests
             Engine.Reset();
             FiresTests.Scene(1000f, 0);
             var truck = Truck(new Vector3(0, 1, 0));
+            var gone = PrefabManager.Spawn(Spawnable.Coin, new Vector3(-10, 1, 0));
             var coin = PrefabManager.Spawn(Spawnable.Coin, new Vector3(10, 1, 0));
             Engine.Run(3);
             Assert.True(coin.GetComponent<Rigidbody>().isKinematic);
+            Object.Destroy(gone);
+            Engine.Frame();
+            var before = coin.transform.position;
+            Engine.Frame();
+            Assert.True(before != coin.transform.position, "the coin after a destroyed one moves");
             Engine.Run(60);
             Assert.True(Vector3.Distance(coin.transform.position, truck.transform.position) < 0.1f);
         }

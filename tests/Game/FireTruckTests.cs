@@ -199,6 +199,7 @@ namespace Tests
             Engine.Reset();
             var car = new GameObject("Car");
             car.SetActive(false);
+            car.transform.position = new Vector3(0, 0.5f, 0);
             var rb = car.AddComponent<Rigidbody>();
             rb.useGravity = false;
             car.AddComponent<BoxCollider>().size = new Vector3(2, 1, 4);

@@ -182,6 +182,7 @@ namespace Tests
             var sw = go.AddComponent<DirectionSwitchTrigger>();
             Transform from = new GameObject("From").transform, to = new GameObject("To").transform, shot = new GameObject("Shot").transform;
             from.position = Rest;
+            from.forward = Vector3.right;
             to.forward = Vector3.right;
             shot.position = new Vector3(10, 5, 0);
             Set(sw, "fromPoint", from);
@@ -191,6 +192,8 @@ namespace Tests
             Assert.True(bar.activeSelf);
             Assert.Equal(50f, cam.fieldOfView);
             Assert.False(go.GetComponent<Collider>().enabled);
+            var v = truck.GetComponent<Rigidbody>().velocity;
+            Assert.True(Vector3.Angle(Vector3.right, v) < 1f && v.magnitude > 25f, "velocity " + v);
             Engine.Run(90);
             Assert.True(Vector3.right == WorldController.targetDirection);
             Assert.False(go.activeSelf);

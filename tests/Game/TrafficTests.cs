@@ -98,7 +98,16 @@ namespace Tests
             Set(junction, "trafficLight", light);
             Set(s.gameObject.AddComponent<DeadEnd>(), "connection", a);
             var car = Car(a.position, a);
-            Engine.Run(60);
+            var northLane = new GameObject("NorthLane").transform;
+            Transform b = Node("B", northLane, 0, 20), y = Node("Y", northLane, 10, 20), t = Node("T", northLane, 30, 20);
+            var north = y.gameObject.AddComponent<XJunction>();
+            north.straight = t;
+            Set(north, "trafficLight", light);
+            Set(t.gameObject.AddComponent<DeadEnd>(), "connection", b);
+            var first = Car(b.position, b);
+            Engine.Run(30);
+            Assert.True(first.transform.position.z > 15f, "green at start passes at once");
+            Engine.Run(30);
             Assert.Same(green, lamps[0].sharedMaterial);
             Engine.Run(150);
             Assert.Equal(10f, car.transform.position.z);

@@ -97,12 +97,12 @@ namespace Tests
 
         [Theory]
         [InlineData(AmmoType.TravelType.Instant, 2)]
-        [InlineData(AmmoType.TravelType.Travel, 5)]
+        [InlineData(AmmoType.TravelType.Travel, 6)]
         public void BulletsHitAtOnceOrAfterTravellingToTheTarget(AmmoType.TravelType travel, int framesToHit)
         {
             Engine.Reset();
             var target = Target(5);
-            Turret(Weapon(travel, 1, 0f, 4f));
+            Turret(Weapon(travel, 1, 0f, 3.5f));
             Shoot(1, 0.25f);
             Engine.Run(framesToHit - 2, 0.25f);
             Assert.Equal(5, target.health);
