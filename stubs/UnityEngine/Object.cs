@@ -146,7 +146,8 @@ namespace UnityEngine
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
             if (t.IsArray) return Serializable(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
-            return t.Assembly == typeof(Object).Assembly || t.IsDefined(typeof(SerializableAttribute), false);
+            // .NET's own types (Dictionary among them) are not serialized, whatever their attributes.
+            return t.Assembly == typeof(Object).Assembly || t.Assembly != typeof(object).Assembly && t.IsDefined(typeof(SerializableAttribute), false);
         }
 
         static object CopyValue(object v, Dictionary<Object, Object> map, bool engine)

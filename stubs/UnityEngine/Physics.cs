@@ -27,9 +27,18 @@ namespace UnityEngine
 
         Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);
 
+        // Unity refuses a force or torque that is not finite: it logs an error and ignores the call.
+        bool Refused(Vector3 v, string what)
+        {
+            if (float.IsFinite(v.x) && float.IsFinite(v.y) && float.IsFinite(v.z))
+                return false;
+            Debug.LogError("Rigidbody.Add" + what + "() asked to add " + v + " to '" + name + "'.");
+            return true;
+        }
+
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
-            if (isKinematic)
+            if (isKinematic || Refused(force, "Force"))
                 return;
             switch (mode)
             {
@@ -42,7 +51,7 @@ namespace UnityEngine
 
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
-            if (isKinematic)
+            if (isKinematic || Refused(torque, "Torque"))
                 return;
             if (mode == ForceMode.Force || mode == ForceMode.Impulse)
             {

@@ -8,14 +8,14 @@ namespace Tests
     {
         static void Set(object o, string f, object v) { o.GetType().GetField(f, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, v); }
 
-        // Flat ground with its top at y = 0 and a car with four wheel rays just above it.
-        static Rigidbody Car(float tireGrip = 1f, float maxVelocity = 100f)
+        // Flat ground with its top at y = 0 and a car with four wheel rays just above it (out of their reach from 1.5).
+        static Rigidbody Car(float tireGrip = 1f, float maxVelocity = 100f, float height = 0.9f)
         {
             var ground = new GameObject("Ground");
             ground.transform.position = new Vector3(0, -0.5f, 0);
             ground.AddComponent<BoxCollider>().size = new Vector3(1000, 1, 1000);
             var car = new GameObject("Car");
-            car.transform.position = new Vector3(0, 0.9f, 0);
+            car.transform.position = new Vector3(0, height, 0);
             var body = car.AddComponent<Rigidbody>();
             body.drag = 1f;
             body.angularDrag = 5f;
@@ -38,12 +38,12 @@ namespace Tests
         }
 
         [Fact]
-        public void ThrottleDrivesTheCarAlongTheGroundOnItsSuspensionAndSteerTurnsIt()
+        public void DroppedCarLandsThenThrottleDrivesItAlongTheGroundOnItsSuspensionAndSteerTurnsIt()
         {
             Engine.Reset();
-            var car = Car();
+            var car = Car(height: 1.5f);
             Input.SetAxis("Throttle", 1f);
-            Engine.Run(120);
+            Engine.Run(180);
             Vector3 p = car.transform.position;
             Assert.True(p.z > 5f, "z " + p.z);
             Assert.InRange(p.y, 0.2f, 1.5f);

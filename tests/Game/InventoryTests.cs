@@ -15,8 +15,15 @@ namespace Tests
             var coin = asset.currency[0].type;
             var prefab = Engine.Asset("Truck");
             prefab.AddComponent<Inventory>().data = asset;
-            var a = Object.Instantiate(prefab).GetComponent<Inventory>().data;
-            var b = Object.Instantiate(prefab).GetComponent<Inventory>().data;
+            prefab.AddComponent<Ammo>();
+            GameObject truckA = Object.Instantiate(prefab), truckB = Object.Instantiate(prefab);
+            var a = truckA.GetComponent<Inventory>().data;
+            var b = truckB.GetComponent<Inventory>().data;
+            truckA.GetComponent<Ammo>().Deposit(New<AmmoType>(), 15);
+            var pouch = typeof(Ammo).GetField("inventory", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            Assert.Single((System.Collections.IDictionary)pouch.GetValue(truckA.GetComponent<Ammo>()));
+            Assert.Empty((System.Collections.IDictionary)pouch.GetValue(truckB.GetComponent<Ammo>()));
+            Assert.Empty((System.Collections.IDictionary)pouch.GetValue(prefab.GetComponent<Ammo>()));
             a.Deposit(coin, 3);
             Assert.Equal(8, a.currency[a.GetCurrency(coin)].amount);
             Assert.True(a.Withdraw(coin, 8));
