@@ -36,19 +36,30 @@ namespace Tests
         }
 
         [Fact]
-        public void Collected_Coins_Are_Shown_And_The_Bank_Takes_Them_All()
+        public void Coins_And_Buffs_Are_Collected_Coins_Shown_And_The_Bank_Takes_Them_All()
         {
             Engine.Reset();
             GameController.bankedCoins = 0;
+            Buffs();
+            FiresTests.Scene(1000f, 0);
             var truck = Truck(new Vector3(0, 1, 0));
             var text = new GameObject("Coins").AddComponent<Text>();
             text.gameObject.AddComponent<UICoins>();
             var bank = Trigger("Bank", new Vector3(0, 1, 30));
             Engine.Run(2);
             var data = truck.GetComponent<Inventory>().data;
+            Set(Object.FindObjectOfType<PrefabManager>().coin.AddComponent<Pickup>(), "currency", data.currency[0].type);
             for (int i = 0; i < 3; i++)
-                data.Deposit(data.currency[0].type, 1);
+                PrefabManager.Spawn(Spawnable.Coin, new Vector3(i - 1, 1, 8));  // pulled in by the magnet
+            Set(Trigger("Untagged", new Vector3(0, 1, -8)).AddComponent<Pickup>(), "damageBuff", true);
+            Engine.Run(30);
             Assert.Equal("3", text.text);
+            Assert.Empty(GameObject.FindGameObjectsWithTag("Coin"));
+            Assert.NotNull(GameObject.Find("Collect(Clone)"));
+            Assert.Equal(1, FireController.divider);
+            truck.transform.position = new Vector3(0, 1, -8);
+            Engine.Run(3);
+            Assert.Equal(2, FireController.divider);
 
             truck.transform.position = bank.transform.position;
             Engine.Run(3);

@@ -30,6 +30,7 @@ namespace Tests
             prefabs.fire = fire;
             prefabs.coin = coin;
             prefabs.splashDecal = Engine.Asset("Splash");
+            prefabs.collectEffect = Engine.Asset("Collect");
             var points = new GameObject("Points");
             Child(points, "Point", new Vector3(0, 1, 20));
             var fc = new GameObject("Fires").AddComponent<FireController>();
@@ -63,6 +64,8 @@ namespace Tests
             cross.transform.SetParent(canvas.transform, false);
             cross.AddComponent<Image>();
             cross.AddComponent<UICrosshair>();
+            var bar = new GameObject("CityBar", typeof(RectTransform)).AddComponent<Image>();
+            bar.gameObject.AddComponent<UICityBar>();
             var turret = new GameObject("Turret");
             turret.SetActive(false);
             turret.transform.position = new Vector3(0, 1, 0);
@@ -79,6 +82,7 @@ namespace Tests
             Assert.Equal(new Vector3(0, 1, 20), fire.transform.position);
             float burnt = FireController.cityHealth;
             Assert.True(burnt < 99f);
+            Assert.Equal(burnt / 100f, bar.fillAmount, 3);
 
             Input.SetAxis("Shoot", 1f);
             for (int i = 0; i < 30 && FireController.extinguishCount == 0; i++) Engine.Frame();
