@@ -146,9 +146,11 @@ namespace UnityEngine
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
             if (t.IsArray) return Serializable(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
-            // .NET's own types (Dictionary among them) are not serialized, whatever their attributes.
-            return t.Assembly == typeof(Object).Assembly || t.Assembly != typeof(object).Assembly && t.IsDefined(typeof(SerializableAttribute), false);
+            return t.Assembly == typeof(Object).Assembly || SerializableClass(t);
         }
+
+        // A [Serializable] type of the game's own; .NET's (Dictionary among them) are not serialized, whatever their attributes.
+        static bool SerializableClass(Type t) => t.Assembly != typeof(object).Assembly && t.IsDefined(typeof(SerializableAttribute), false);
 
         static object CopyValue(object v, Dictionary<Object, Object> map, bool engine)
         {
@@ -168,7 +170,7 @@ namespace UnityEngine
                 foreach (object e in (IList)v) r.Add(CopyValue(e, map, engine));
                 return r;
             }
-            if (t.Assembly == typeof(Object).Assembly ? !t.IsValueType : t.Assembly != typeof(object).Assembly && t.IsDefined(typeof(SerializableAttribute), false))
+            if (t.Assembly == typeof(Object).Assembly ? !t.IsValueType : SerializableClass(t))
             {
                 object r = t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null
                     ? System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t) : Activator.CreateInstance(t, true);
