@@ -70,11 +70,12 @@ namespace Tests
             }
         }
 
-        // The journey lines the server received: (logId, logInfo).
+        // The journey lines the server received: (logId, logInfo); only whole lines, those ending in a newline,
+        // since the server may still be writing the last one.
         public static (int id, string info)[] Journey()
         {
             string file = Path.Combine(DataDir, "journey.log");
-            return !File.Exists(file) ? new (int, string)[0] : File.ReadAllLines(file).Select(l => JsonNode.Parse(l))
+            return !File.Exists(file) ? new (int, string)[0] : File.ReadAllText(file).Split('\n').SkipLast(1).Select(l => JsonNode.Parse(l))
                 .Select(n => (int.Parse((string)n["logId"]), (string)n["logInfo"])).ToArray();
         }
 
