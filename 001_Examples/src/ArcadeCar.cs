@@ -119,6 +119,8 @@ public class ArcadeCar : MonoBehaviour
             }
         }
 
-        groundNormal = normal/(float)grounded;
+        // In the air no ray hits, so the last ground normal is kept rather than divided by zero.
+        if(grounded > 0)
+            groundNormal = normal/(float)grounded;
     }
 }

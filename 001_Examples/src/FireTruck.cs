@@ -230,10 +230,11 @@ public class FireTruck : MonoBehaviour
     {
         Vector3 vel = Vector3.ClampMagnitude(rigidbody.velocity, maxSpeed);
 
-        // Below about 2.83 units/s (squared 8) the truck is stopped dead instead of creeping.
+        // Below about 2.83 units/s (squared 8) the truck is stopped dead instead of creeping; the
+        // vertical speed is kept, so gravity still pulls a slow truck down.
         if (vel.sqrMagnitude < 8f)
         {
-            vel = Vector3.zero;
+            vel = new Vector3(0f, vel.y, 0f);
         }
 
         rigidbody.velocity = vel;

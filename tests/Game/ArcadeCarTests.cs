@@ -42,8 +42,13 @@ namespace Tests
         {
             Engine.Reset();
             var car = Car(height: 1.5f);
+            int errors = 0; // a force refused as not finite while airborne
+            Application.LogCallback onLog = (c, s, type) => { if (type == LogType.Error) errors++; };
+            Application.logMessageReceived += onLog;
             Input.SetAxis("Throttle", 1f);
             Engine.Run(180);
+            Application.logMessageReceived -= onLog;
+            Assert.Equal(0, errors);
             Vector3 p = car.transform.position;
             Assert.True(p.z > 5f, "z " + p.z);
             Assert.InRange(p.y, 0.2f, 1.5f);

@@ -103,6 +103,16 @@ namespace Tests
             Assert.Equal(expected, rb.velocity.magnitude, 3);
         }
 
+        [Fact]
+        public void A_Slow_Truck_In_The_Air_Keeps_Falling()
+        {
+            Engine.Reset();
+            var rb = Truck(new Vector3(0, 10, 0)).GetComponent<Rigidbody>();
+            rb.useGravity = true;
+            Engine.Run(25);
+            Assert.True(rb.velocity.y < -3f, "vy " + rb.velocity.y);
+        }
+
         [Theory]
         [InlineData(true, 6f)]
         [InlineData(false, 0.06f)]  // airborne thrust is a hundredth
