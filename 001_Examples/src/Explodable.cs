@@ -10,8 +10,9 @@ public class Explodable : MonoBehaviour
 	
 	public void Explode()
 	{
-		gameObject.SetActive(false);
+		// Gibs first: an inactive object's collider has empty bounds.
 		SpawnGibs();
+		gameObject.SetActive(false);
 	}
 	
 	private void SpawnGibs()

@@ -24,14 +24,23 @@ public class LockOnController : MonoBehaviour
 	
 	public static void UnregisterTargetable(Transform t)
 	{
+		int i = instance.targets.IndexOf(t);
 		instance.targets.Remove(t);
+		// The locked index follows the list: dropped with its own target, moved down past an earlier one.
+		if(i == instance.target)
+		{
+			instance.target = -1;
+		}
+		else if(i != -1 && i < instance.target)
+		{
+			instance.target--;
+		}
 	}
 	
 	public static Vector2 GetLockOn()
 	{
 		if(instance.target != -1)
 		{
-			// The index can go stale if targets are unregistered between Update and this call.
 			return (Vector2)Camera.main.WorldToViewportPoint(instance.targets[instance.target].position);
 		}
 		

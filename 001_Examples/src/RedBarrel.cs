@@ -23,10 +23,11 @@ public class RedBarrel : ShootableBase
 
     public void TakeDamage(int amount)
     {
-        // Disabled first so the sphere cast skips this barrel and further collisions cannot
-        // re-trigger it.
-        collider.enabled = false;
+        // The explosion is placed while the collider is enabled, as a disabled one has empty
+        // bounds. Then it is disabled so the sphere cast skips this barrel and further collisions
+        // cannot re-trigger it.
         PrefabManager.Spawn(Spawnable.Explosion, collider.bounds.center);
+        collider.enabled = false;
 
         // apply physics to nearby objects
         RaycastHit[] hits = Physics.SphereCastAll(transform.position, explosionRadius, Vector3.up, explosionRadius);

@@ -37,6 +37,7 @@ public class TurretB : TurretBase
                 return;
 
             //Instantiate the bullet
+            lastFire = Time.unscaledTime;
             Shoot(target);
         }
     }

@@ -143,6 +143,8 @@ namespace UnityEngine
         {
             get
             {
+                // A disabled collider, or one on an inactive object, has empty bounds.
+                if (!enabled || !gameObject.activeInHierarchy) return new Bounds(Vector3.zero, Vector3.zero);
                 Vector3 e = WorldExtents();
                 Quaternion r = transform.rotation;
                 Vector3 ax = r * Vector3.right * e.x, ay = r * Vector3.up * e.y, az = r * Vector3.forward * e.z;

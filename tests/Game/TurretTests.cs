@@ -95,6 +95,17 @@ namespace Tests
             Assert.Equal(new Vector3(0, 0, 5.5f), GameObject.Find("Explosion(Clone)").transform.position);
         }
 
+        [Fact]
+        public void HoldingShootFiresOnTheTurretCooldownWhenTheWeaponHasNone()
+        {
+            Engine.Reset();
+            var target = Target(100);
+            Turret(Weapon(AmmoType.TravelType.Instant, 1, 0f));
+            Shoot(30);
+            Engine.Frame();
+            Assert.Equal(95, target.health);
+        }
+
         [Theory]
         [InlineData(AmmoType.TravelType.Instant, 2)]
         [InlineData(AmmoType.TravelType.Travel, 6)]
@@ -121,7 +132,7 @@ namespace Tests
             {
                 int before = target.health;
                 Shoot(1);
-                Engine.Frame();
+                Engine.Frame(0.1f); // past the turret's cooldown
                 Assert.Equal(before - damage, target.health);
                 Input.SetButton("NextWeapon", true);
                 Engine.Frame();
@@ -152,11 +163,12 @@ namespace Tests
         {
             Engine.Reset();
             Prefabs().explosion.AddComponent<Explosion>();
-            var barrel = Body("Barrel", Vector3.zero, Vector3.zero).gameObject.AddComponent<RedBarrel>();
+            var barrel = Body("Barrel", Vector3.forward, Vector3.zero).gameObject.AddComponent<RedBarrel>();
             var near = Body("Near", new Vector3(3, 0, 0), Vector3.zero);
             var far = Body("Far", new Vector3(15, 0, 0), Vector3.zero);
             barrel.SendMessage("TakeDamage", 1);
             Assert.False(barrel.gameObject.activeSelf);
+            Assert.Equal(Vector3.forward, GameObject.Find("Explosion(Clone)").transform.position);
             Engine.Run(2);
             Assert.True(near.velocity.x > 0f && near.velocity.y > 0f);
             Assert.True(far.velocity.x > 0f && far.velocity.x < near.velocity.x);
@@ -211,6 +223,12 @@ namespace Tests
                 Engine.Frame();
                 Assert.Equal(onB, LockOnController.GetLockOn());
             }
+            LockOnController.UnregisterTargetable(a); // the lock follows B down the list
+            Assert.Equal(onB, LockOnController.GetLockOn());
+            Engine.Frame();
+            Assert.Equal(onB, LockOnController.GetLockOn());
+            LockOnController.UnregisterTargetable(b);
+            Assert.Equal(Vector2.one / 2f, LockOnController.GetLockOn());
             Input.mousePosition = Vector3.zero;
             Engine.Frame();
             Assert.Equal(Vector2.one / 2f, LockOnController.GetLockOn());
