@@ -16,6 +16,11 @@ public class UIBoostMetre : MonoBehaviour
 		Player.onBoostChanged += UpdateMe;
 	}
 
+	void OnDestroy()
+	{
+		Player.onBoostChanged -= UpdateMe;
+	}
+
 	void UpdateMe(float amount, float maxAmount)
 	{
 		float normalized = amount / maxAmount;

@@ -14,6 +14,11 @@ public class UICoins : MonoBehaviour
 		FireTruck.onCoinCollected += UpdateMe;
 	}
 
+	void OnDestroy()
+	{
+		FireTruck.onCoinCollected -= UpdateMe;
+	}
+
 	void UpdateMe(int amount)
 	{
 		text.text = amount.ToString();

@@ -36,6 +36,11 @@ public class UICrosshair : MonoBehaviour
 		FireTruck.onWeaponChanged += ChangeSprite;
 	}
 
+	void OnDestroy()
+	{
+		FireTruck.onWeaponChanged -= ChangeSprite;
+	}
+
 	void ChangeSprite(bool upgrade)
 	{
 		image.sprite = upgrade ? upgradedRecticle : normalRecticle;

@@ -28,6 +28,11 @@ public class UIGameOver : MonoBehaviour
 		LoadGameJolt();
 	}
 
+	void OnDestroy()
+	{
+		GameController.onGameEnd -= Show;
+	}
+
 	void Update()
 	{
 		if(!isActive)
@@ -75,6 +80,9 @@ public class UIGameOver : MonoBehaviour
 
 	void LoadGameJolt()
 	{
+		// Empty rows until a fetch fills them, so a game that ends first, or after a late sign-in,
+		// still has an online table.
+		ProcessGameJoltData(new Score[0]);
 		if(MonoSingleton<GameJolt.API.Manager>.Instance.CurrentUser == null)
 			return;
 

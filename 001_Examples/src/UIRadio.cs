@@ -29,6 +29,11 @@ public class UIRadio : MonoBehaviour
 		text = GetComponentInChildren<Text>();
 	}
 
+	void OnDestroy()
+	{
+		RadioController.onStationChanged -= OnStationChanged;
+	}
+
 	void OnStationChanged(int station)
 	{
 		// Station 0 shows the last station as previous.

@@ -20,6 +20,11 @@ public class UIScoreBoardTabText : MonoBehaviour
 		UIGameOver.onScoreboardSwitch += OnSwitch;
 	}
 
+	void OnDestroy()
+	{
+		UIGameOver.onScoreboardSwitch -= OnSwitch;
+	}
+
 	void OnSwitch(string board)
 	{
 		GetComponent<Text>().text = board;

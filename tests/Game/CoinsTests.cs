@@ -66,6 +66,10 @@ namespace Tests
             Assert.Equal(3, GameController.bankedCoins);
             Assert.Equal(0, data.currency[0].amount);
             Assert.Equal("0", text.text);
+            Object.Destroy(text.gameObject); // a destroyed counter takes no more counts
+            Engine.Frame();
+            data.DepositCurrency(0, 1);
+            Assert.Equal("0", text.text);
         }
 
         [Fact]

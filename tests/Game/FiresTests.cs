@@ -90,6 +90,9 @@ namespace Tests
             Assert.Equal(5, Coins());  // put out 7 s after it appeared: half the coins
             Assert.InRange(FireController.cityHealth, burnt + 1.5f, burnt + 2f);
             Assert.NotNull(GameObject.Find("Splash(Clone)"));
+            Object.Destroy(cross);
+            Engine.Frame();
+            Assert.Null(FireTruck.onWeaponChanged);
         }
 
         [Fact]

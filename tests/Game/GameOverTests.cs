@@ -128,6 +128,33 @@ namespace Tests
                 PressTab();
                 Assert.Equal(online, Shown());
                 Assert.Equal("GameJolt", tab.text);
+
+                UnityEngine.Object.Destroy(tab.gameObject); // destroyed screen and label stay off the static events
+                UnityEngine.Object.Destroy(table.parent.parent.gameObject);
+                Engine.Frame();
+                Assert.Null(UIGameOver.onScoreboardSwitch);
+                Assert.Null(GameController.onGameEnd);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAMEJOLT_USER", user);
+            }
+        }
+
+        [Fact]
+        public void Signed_In_After_The_Screen_Started_The_Score_Still_Goes_To_An_Online_Table()
+        {
+            Engine.Reset();
+            PlayerPrefs.DeleteAll();
+            string user = Environment.GetEnvironmentVariable("GAMEJOLT_USER");
+            try
+            {
+                Scene();
+                Environment.SetEnvironmentVariable("GAMEJOLT_USER", "Bob");
+                GameJolt.UI.Manager.Instance.ShowSignIn(ok => { });
+                EndGame(30);
+                Assert.True(table.parent.gameObject.activeSelf);
+                Assert.Equal("Bob 30|Empty 0|Empty 0", Shown());
             }
             finally
             {

@@ -46,6 +46,10 @@ namespace Tests
             Press(KeyCode.E);
             Assert.Equal(new[] { icons[0], icons[1], icons[2] }, images.Select(i => i.sprite));
             Assert.Equal("FM1", label.text);
+            Object.Destroy(label.transform.parent.gameObject); // a destroyed display takes no more changes
+            Engine.Frame();
+            Press(KeyCode.E);
+            Assert.Equal("FM1", label.text);
         }
 
         // Stepping past either end wraps, and the neighbours shown wrap with it.

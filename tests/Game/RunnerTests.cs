@@ -74,6 +74,11 @@ namespace Tests
             Vector3 p = truck.transform.position;
             Assert.True(p.x > 5f && Mathf.Abs(p.z) < 1f, "at " + p);
             Assert.InRange(p.y, 0.2f, 1.2f);
+            Object.Destroy(metre.gameObject); // a destroyed metre takes no more changes
+            Engine.Frame();
+            float shown = metre.fillAmount;
+            Engine.Run(10);
+            Assert.Equal(shown, metre.fillAmount);
         }
 
         [Fact]
