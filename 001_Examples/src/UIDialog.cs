@@ -38,6 +38,8 @@ public class UIDialog : MonoBehaviour
         // next pop-in.
         instance.child.localScale = Vector3.one;
         Tween.Stop(instance.child.gameObject);
+        // A hide still pending from the last dismissal would close this dialog.
+        instance.CancelInvoke("Deactivate");
         Tween.ScaleFrom(instance.child.gameObject, Vector3.zero, instance.animDuration, instance.inStyle);
         instance.child.gameObject.SetActive(true);
         // Focuses the first button for controller or keyboard input.
@@ -54,6 +56,7 @@ public class UIDialog : MonoBehaviour
         instance.buttonHolder.GetChild(1).gameObject.SetActive(true);
         instance.child.localScale = Vector3.one;
         Tween.Stop(instance.child.gameObject);
+        instance.CancelInvoke("Deactivate");
         Tween.ScaleFrom(instance.child.gameObject, Vector3.zero, instance.animDuration, instance.inStyle);
         instance.child.gameObject.SetActive(true);
         // Focuses the second child of the yes/no group.

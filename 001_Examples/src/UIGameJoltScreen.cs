@@ -56,6 +56,8 @@ public class UIGameJoltScreen : MonoBehaviour
 		{
 			MonoSingleton<GameJolt.UI.Manager>.Instance.QueueNotification("Hey " + MonoSingleton<GameJolt.API.Manager>.Instance.CurrentUser.Name + "!");
 			SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex + 1);
+			// Update stops polling, so the greeting and the load happen once.
+			enabled = false;
 		}
 		else
 		{

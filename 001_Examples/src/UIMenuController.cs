@@ -57,7 +57,8 @@ public class UIMenuController : MonoBehaviour
 	public void Back()
 	{
 		// Returns focus to the main button for the open slide, so main buttons and slides must be
-		// children in the same order.
+		// children in the same order. The stepping index follows, so up/down moves on from there.
+		index = current;
 		eventSystem.SetSelectedGameObject(mainHolder.GetChild(current).gameObject);
 	}
 

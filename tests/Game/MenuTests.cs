@@ -160,6 +160,12 @@ namespace Tests
             Engine.Run(40);
             Assert.Equal(1, calls);
             Assert.False(window.gameObject.activeSelf);
+            UIDialog.Show("Again", "Text", null);
+            dialog.OnOkay();
+            Engine.Frame();
+            UIDialog.Show("Next", "Text", null); // shown while the last hide is pending
+            Engine.Run(40);
+            Assert.True(window.gameObject.activeSelf && holder.GetChild(0).gameObject.activeSelf);
         }
 
         // Pause toggles the overlay; the hidden state carries into a reloaded scene.
