@@ -303,22 +303,6 @@ namespace TalmeDor
 					break;
 				}
 
-                // once we have uploaded, update how far we got. It may get tiresome on slow connections to send thousands of database updates
-                test.VideoData.NumBytesUploaded += bytesRead;
-
-                numBytesToRead -= bytesRead;
-
-                if(UploadedChunkEvent != null)
-				{	
-					UploadedChunkEvent(bytesRead);
-				}
-				
-				// only saves file after 1 chunk, mainly for continual saving when recovering a long download over slow connection
-				if(numBytesToRead > 0)
-				{
-					_testStore.saveOfflineStore();
-				}
-
                 connectionMade = true;
 
                 JSONNode jsonData = JSON.Parse( _testUploadRequest.text );
@@ -354,6 +338,22 @@ namespace TalmeDor
 					GC.Collect();
 					GC.WaitForPendingFinalizers();
                 }
+
+                // once the server has accepted this chunk, update how far we got. It may get tiresome on slow connections to send thousands of database updates
+                test.VideoData.NumBytesUploaded += bytesRead;
+
+                numBytesToRead -= bytesRead;
+
+                if(UploadedChunkEvent != null)
+				{	
+					UploadedChunkEvent(bytesRead);
+				}
+				
+				// only saves file after 1 chunk, mainly for continual saving when recovering a long download over slow connection
+				if(numBytesToRead > 0)
+				{
+					_testStore.saveOfflineStore();
+				}
             }				
 			
 			if(_fileStream != null)

@@ -1,6 +1,7 @@
 // Stand-in for the Testify test-session server (the kit's `_apiDomain`): answers the kit's seven
 // /game/ calls from data.json (API keys and their company, tests with survey questions and testers
-// allowed or refused; a "busy" test refuses sessions with retry) and keeps what it receives under
+// allowed or refused; a "busy" test refuses sessions with retry, a "videoBusy" one the first
+// recording chunk of each session) and keeps what it receives under
 // the data folder: sessions/<id>.json, journey.log (one JSON line per log), videos/<id>.json (video
 // meta) and videos/<finalName> (chunks joined). Start: dotnet run --project stubs/TestifyServer -- <port> [dataDir]
 using System;
@@ -19,6 +20,7 @@ namespace TestifyServer
     {
         static JsonNode data;
         static string dataDir;
+        static HashSet<string> busyVideos = new HashSet<string>();
 
         public static void Main(string[] args)
         {
@@ -125,6 +127,9 @@ namespace TestifyServer
                     string id = Field(form, "sessionID");
                     if (data["keys"][key] == null || !HasSession(id))
                         return Refuse("Unknown API key or session");
+                    JsonNode session = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "sessions", id + ".json")))["sessiondata"];
+                    if (data["tests"][(string)session["test"]["id"]]["videoBusy"] != null && busyVideos.Add(id))
+                        return new JsonObject { ["success"] = false, ["msg"] = "Server busy", ["retry"] = true };
                     string parts = Path.Combine(dataDir, "videos", id + ".parts");
                     Directory.CreateDirectory(parts);
                     foreach (KeyValuePair<string, object> field in form.Where(f => f.Value is byte[]))

@@ -87,6 +87,21 @@ namespace Tests
             Assert.True(File.Exists(Stored("videos/1.mp4")));
         }
 
+        // A chunk refused with retry is not counted as sent: Retry sends it again and the recording arrives.
+        [Fact]
+        public void ChunkRefusedWithRetry_RetrySendsIt()
+        {
+            Engine.Reset();
+            Start();
+            var uploading = PlayToMailing(15).SubmittingSurveyOverlayPanel;
+            Click(uploading.transform.parent, "Mailing/Prompt/No");
+            RunUntil(() => uploading.FailPanel.activeSelf);
+            Click(uploading, "Fail/Retry");
+            RunUntil(() => uploading.SuccessPanel.activeSelf || uploading.FailPanel.activeSelf);
+            Assert.True(uploading.SuccessPanel.activeSelf);
+            Assert.True(File.Exists(Stored("videos/1.mp4")));
+        }
+
         // Tests left offline go up at the next start with the offline window. Accepted, rejected (recording
         // deleted) and missing recording: removed; retryable refusal: kept. The final chunk carries finalName,
         // also when the length is an exact multiple of the chunk size.
