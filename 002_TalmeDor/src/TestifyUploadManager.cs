@@ -734,9 +734,9 @@ namespace TalmeDor
 				_fileStream.Close();
 			}
 			
-			// The callback only fires on this platform, and it assumes some upload step has
-			// already set _lastCallback.
-			if(Application.platform == RuntimePlatform.IPhonePlayer)
+			// The callback only fires on this platform, and only once some upload step has set
+			// _lastCallback.
+			if(Application.platform == RuntimePlatform.IPhonePlayer && _lastCallback != null)
 			{
 				_lastCallback( false, true, "Upload Interrupted");
 			}

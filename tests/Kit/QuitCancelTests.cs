@@ -65,5 +65,16 @@ namespace Tests
             Assert.Single(Recordings());
             Assert.False(File.Exists(Stored("videos/1.mp4")));
         }
+
+        // On an iPhone, cancelling before any upload step has run leaves the kit ready.
+        [Fact]
+        public void CancelBeforeAnyUpload_OnIPhone()
+        {
+            Engine.Reset();
+            Testify kit = Kit.Start();
+            Application.platform = RuntimePlatform.IPhonePlayer;
+            kit.cancelUploads();
+            Assert.Equal(Testify.TestifySessionStates.ready, Testify.getCurrentState());
+        }
     }
 }
