@@ -14,15 +14,18 @@ namespace Tests
             return Journey().Where(j => j.info != null && j.info.Contains("CONDITION: " + condition + " STACK")).Select(j => j.info).ToArray();
         }
 
-        // A real test's start posts its journey codes, and a game error is forwarded with its text.
+        // A real test's start posts its journey codes; a game error, warning and exception are forwarded with their text and codes.
         [Fact]
         public void RealTest_PostsJourneyCodesAndForwardsErrors()
         {
             ReadyRealTest();
             Debug.LogError("engine overheated");
+            Debug.LogWarning("engine warm");
+            Debug.LogException(new System.Exception("engine fire"));
             int[] codes = { 1, 2, 3, 4, 6, 7 };
-            RunUntil(() => codes.All(c => Journey().Any(j => j.id == c)) && Logged("engine overheated").Length == 1);
+            RunUntil(() => codes.All(c => Journey().Any(j => j.id == c)) && Logged("engine overheated").Length == 1 && Logged("engine warm").Length == 1 && Logged("Exception: engine fire").Length == 1);
             Assert.Equal(102, Journey().Single(j => j.info != null && j.info.Contains("engine overheated")).id);
+            Assert.Equal(new[] { 103, 101 }, new[] { "engine warm", "engine fire" }.Select(s => Journey().Single(j => j.info != null && j.info.Contains(s)).id));
         }
 
         // At most 10 new error logs a minute are forwarded; the next minute forwards again.

@@ -60,7 +60,7 @@ namespace TalmeDor.Tools
 			switch (type)
 			{
 				case LogType.Assert:
-					errorLogId = (int)TestifyJourneyMessages.EXCEPTION_THROWN;
+					errorLogId = (int)TestifyJourneyMessages.ASSERT_THROWN;
 					consider = true;
 					break;
 				case LogType.Error:
@@ -68,11 +68,11 @@ namespace TalmeDor.Tools
 					consider = true;
 					break;
 				case LogType.Exception:
-					errorLogId = (int)TestifyJourneyMessages.DEBUG_THROWN;
+					errorLogId = (int)TestifyJourneyMessages.EXCEPTION_THROWN;
 					consider = true;
 					break;
 				case LogType.Warning:
-					errorLogId = (int)TestifyJourneyMessages.ASSERT_THROWN;
+					errorLogId = (int)TestifyJourneyMessages.DEBUG_THROWN;
 					consider = true;
 					break;
 			}
