@@ -99,6 +99,22 @@ namespace Tests
             Assert.True(Kit.Shown(Kit.Pause + "Main"));
         }
 
+        // Start tapped on the last guide page: a shake during play opens the menu and tries no second start.
+        [Fact]
+        public void StartTappedOnLastPage_ShakeStartsNoSession()
+        {
+            Engine.Reset();
+            Kit.Start();
+            var warnings = new List<string>();
+            Application.logMessageReceived += (c, s, type) => { if (type == LogType.Warning) warnings.Add(c); };
+            Swipe(-200); Swipe(-200);
+            Kit.Click(Kit.Intro + "Guide/Pages/Content/Go/Start");
+            Engine.Run(2, 1f);
+            Kit.CtrlT();
+            Assert.True(Kit.Shown(Kit.Pause + "Main"));
+            Assert.Empty(warnings);
+        }
+
         // A pause on top of a pause fires no event and needs its own resume; the gesture opens no menu meanwhile;
         // the game's own time scale comes back.
         [Fact]

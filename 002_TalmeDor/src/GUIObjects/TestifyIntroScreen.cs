@@ -64,6 +64,9 @@ namespace TalmeDor.GUIObjects
 
         public void OnClickStartGameplay()
         {
+            // A tapped start also ends the shake listening, so a later shake starts no session.
+            TestifyActivationListener.ShakeActivationEvent -= handleShakeActivationEvent;
+            _isListening = false;
             this.gameObject.SetActive(false);
             Testify.startSession();
         }
