@@ -115,6 +115,20 @@ namespace Tests
             Assert.Empty(warnings);
         }
 
+        // Last page reached, then a session started by the game and quit: the new intro's first page starts nothing on a shake.
+        [Fact]
+        public void NewIntro_ShakeOnFirstPageStartsNoSession()
+        {
+            Engine.Reset();
+            Kit.Start();
+            Swipe(-200); Swipe(-200);
+            Testify.startSession();
+            Testify.quitSession();
+            Engine.Run(2, 1f);
+            Kit.CtrlT();
+            Assert.Equal(Testify.TestifySessionStates.ready, Testify.getCurrentState());
+        }
+
         // A pause on top of a pause fires no event and needs its own resume; the gesture opens no menu meanwhile;
         // the game's own time scale comes back.
         [Fact]

@@ -50,6 +50,8 @@ namespace TalmeDor.GUIObjects
 
         public void setupForSessionReady()
         {
+            // The handler goes with the flag, so reaching the last page again subscribes it once.
+            TestifyActivationListener.ShakeActivationEvent -= handleShakeActivationEvent;
             _isListening = false;
             GuidePanel.SetActive(true);
         }
