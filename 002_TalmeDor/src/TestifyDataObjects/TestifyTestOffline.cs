@@ -141,7 +141,8 @@ namespace TalmeDor.TestifyDataObjects
             {
                 if(!this.VideoData.HasUploadedVideo)
                 {
-                    size += this.VideoData.getSizeOfVideoToUploadMB();
+                    // An unreadable file gives -1, which must not lower the total.
+                    size += System.Math.Max(0, this.VideoData.getSizeOfVideoToUploadMB());
                 }
             }
             return size;
