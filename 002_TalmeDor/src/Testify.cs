@@ -103,6 +103,7 @@ namespace TalmeDor
         private TestifyTesterSurveyGUI _userSurveyGUI;
         private GameObject _processingGUI;
         private TestifyAppClosedGUI _appClosedGUI;
+        private SessionOfflineUploadCompleteDel _offlineUploadGUIHook;
 
         // states and journies
         private TestifySessionStates _currentTestSessionState;
@@ -313,9 +314,9 @@ namespace TalmeDor
                                     initChildMainWindow("GUI/Landing/pTestifyUploadingOfflineGUI") as
                                         TestifyAutoUploadOffineGUI;
 
-                                // This handler is never unsubscribed. It checks for null because
-                                // the window may already be destroyed.
-                                SessionOfflineUploadCompleteDel lamdaHook = delegate(bool success)
+                                // This handler is unsubscribed when the manager is destroyed. It
+                                // checks for null because the window may already be destroyed.
+                                _offlineUploadGUIHook = delegate(bool success)
                                 {
                                     if (offlineUploadGUI != null)
                                     {
@@ -323,7 +324,7 @@ namespace TalmeDor
                                     }
                                 };
 
-                                SessionOfflineUploadCompleteEvent += lamdaHook;
+                                SessionOfflineUploadCompleteEvent += _offlineUploadGUIHook;
                                 
                                 startUploadOfflineTests();
                             }
@@ -621,6 +622,7 @@ namespace TalmeDor
             TestifyInitialisedEvent -= HandleTestifyInitialisedEvent;
             SessionCompleteEvent -= HandleSessionCompleteEvent;
             SessionOfflineUploadCompleteEvent -= HandleSessionOfflineUploadCompleteEvent;
+            SessionOfflineUploadCompleteEvent -= _offlineUploadGUIHook;
             SessionPausedEvent -= HandleSessionPausedEvent;
             SessionStartedEvent -= HandleSessionStartedEvent;
             SessionUploadCompleteEvent -= HandleSessionUploadCompleteEvent;
