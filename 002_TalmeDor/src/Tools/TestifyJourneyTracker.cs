@@ -168,6 +168,7 @@ namespace TalmeDor.Tools
 				}
 				StartCoroutine(sendJourneyLog(journeyCode, extraInformation));
 			}
+			www.Dispose();
 		}
 
 		private void OnDestroy()
