@@ -713,6 +713,11 @@ namespace TalmeDor
 		
 		private void assignMainUploadWWW(string url, WWWForm form)
 		{
+			if(_testUploadRequest != null)
+			{
+				_testUploadRequest.Dispose();
+			}
+
 			_testUploadRequest = new WWW(url, form);
 		}
 
