@@ -109,7 +109,7 @@ namespace TestifyServer
                     if (test == null)
                         return Refuse("Unknown API key or test");
                     if (test["busy"] != null)
-                        return new JsonObject { ["success"] = false, ["msg"] = "Server busy", ["retry"] = true };
+                        return Refuse("Server busy", true);
                     string id = (Directory.GetFiles(Path.Combine(dataDir, "sessions"), "*.json").Length + 1).ToString();
                     File.WriteAllText(Path.Combine(dataDir, "sessions", id + ".json"), Field(form, "request"));
                     return new JsonObject { ["success"] = true, ["test_session_id"] = id };
@@ -129,7 +129,7 @@ namespace TestifyServer
                         return Refuse("Unknown API key or session");
                     JsonNode session = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "sessions", id + ".json")))["sessiondata"];
                     if (data["tests"][(string)session["test"]["id"]]["videoBusy"] != null && busyVideos.Add(id))
-                        return new JsonObject { ["success"] = false, ["msg"] = "Server busy", ["retry"] = true };
+                        return Refuse("Server busy", true);
                     string parts = Path.Combine(dataDir, "videos", id + ".parts");
                     Directory.CreateDirectory(parts);
                     foreach (KeyValuePair<string, object> field in form.Where(f => f.Value is byte[]))
@@ -154,9 +154,9 @@ namespace TestifyServer
             return null;
         }
 
-        static JsonObject Refuse(string message)
+        static JsonObject Refuse(string message, bool retry = false)
         {
-            return new JsonObject { ["success"] = false, ["msg"] = message, ["retry"] = false };
+            return new JsonObject { ["success"] = false, ["msg"] = message, ["retry"] = retry };
         }
 
         static JsonNode Test(string key, string testId)
