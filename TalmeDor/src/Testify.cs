@@ -436,14 +436,14 @@ namespace TalmeDor
             TestifyTools.logMesssage("HandleSessionOfflineUploadCompleteEvent " + success);
         }
 
-        void HandleSessionCompleteEvent(bool wasCancelled)
+        void HandleSessionCompleteEvent(bool wasFinishedCompletely)
         {
-            TestifyTools.logMesssage("HandleSessionCompleteEvent " + wasCancelled);
+            TestifyTools.logMesssage("HandleSessionCompleteEvent " + wasFinishedCompletely);
         }
 
-        void HandleTestifyInitialisedEvent(bool init, string failureReason)
+        void HandleTestifyInitialisedEvent(bool success, string failureReason)
         {
-            TestifyTools.logMesssage("HandleTestifyInitialisedEvent " + init + " because " + failureReason);
+            TestifyTools.logMesssage("HandleTestifyInitialisedEvent " + success + " because " + failureReason);
         }
 
         void HandleGameplaySessionEndedEvent()
