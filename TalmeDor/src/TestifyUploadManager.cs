@@ -612,14 +612,14 @@ namespace TalmeDor
 				bool previousTestAccepted = false;
 
 				yield return StartCoroutine(
-							uploadTest(offlineTests[0], delegate(bool x, bool y, string z)
+							uploadTest(offlineTests[0], delegate(bool connResult, bool accepted, string serverResponse)
 							    {
 
-									didConnect = x;
+									didConnect = connResult;
 
-									previousTestAccepted = y;
+									previousTestAccepted = accepted;
 
-									lastMessage = z;
+									lastMessage = serverResponse;
 									
 
 									// If connection was successful we can update our list
@@ -672,15 +672,15 @@ namespace TalmeDor
 			// afterwards.
 			Application.runInBackground = true;
 			
-			yield return StartCoroutine(submitOfflineTests(delegate(bool x, int y, bool finalRejected, string z)
+			yield return StartCoroutine(submitOfflineTests(delegate(bool connResult, int uploadedCount, bool finalRejected, string lastMessage)
 			{
-				connectionSuccessful = x;
+				connectionSuccessful = connResult;
 				
-				numTestsUploaded = y;
+				numTestsUploaded = uploadedCount;
 
 				recentTestRejected = finalRejected;
 				
-				message = z;
+				message = lastMessage;
 			}));
 
 			Application.runInBackground = originalRunInBackground;
