@@ -31,8 +31,7 @@ public class Vechicle : MonoBehaviour
     public void SetNode(Transform node)
     {
         target = node;
-        NodeBase nb = node.GetComponent<NodeBase>();
-        specialNode = nb;
+        specialNode = node.GetComponent<NodeBase>();
     }
 
     //Follow road node, set to next one when reached.
