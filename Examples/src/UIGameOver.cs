@@ -186,19 +186,19 @@ public class UIGameOver : MonoBehaviour
 		{
 			if(score >= scores[i])
 			{
-				int temp = score;
-				string tempName = name;
+				int shiftedScore = score;
+				string shiftedName = name;
 
 				for(int j = i; j < scores.Length; j++)
 				{
-					int temp2 = scores[j];
-					string temp3 = names[j];
+					int displacedScore = scores[j];
+					string displacedName = names[j];
 
-					scores[j] = temp;
-					names[j] = tempName;
+					scores[j] = shiftedScore;
+					names[j] = shiftedName;
 
-					temp = temp2;
-					tempName = temp3;
+					shiftedScore = displacedScore;
+					shiftedName = displacedName;
 				}
 
 				SaveLocal();
@@ -228,19 +228,19 @@ public class UIGameOver : MonoBehaviour
 			}
 			else if(score >= gamejoltScores[i])
 			{
-				int temp = score;
-				string tempName = MonoSingleton<GameJolt.API.Manager>.Instance.CurrentUser.Name;
+				int shiftedScore = score;
+				string shiftedName = MonoSingleton<GameJolt.API.Manager>.Instance.CurrentUser.Name;
 
 				for(int j = i; j < gamejoltScores.Length; j++)
 				{
-					int temp2 = gamejoltScores[j];
-					string temp3 = gamejoltNames[j];
+					int displacedScore = gamejoltScores[j];
+					string displacedName = gamejoltNames[j];
 
-					gamejoltScores[j] = temp;
-					gamejoltNames[j] = tempName;
+					gamejoltScores[j] = shiftedScore;
+					gamejoltNames[j] = shiftedName;
 
-					temp = temp2;
-					tempName = temp3;
+					shiftedScore = displacedScore;
+					shiftedName = displacedName;
 				}
 
 				return i;
