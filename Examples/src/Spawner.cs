@@ -25,15 +25,15 @@ public class Spawner : MonoBehaviour
 	
 	private void QueueSpawn()
 	{
-		float i = interval;
+		float delay = interval;
 		
 		if(randomizeSpawnTime)
 		{
 			// timeRange is min and max seconds. Random.Range on floats can return the max as well.
-			i = Random.Range(timeRange.x, timeRange.y);
+			delay = Random.Range(timeRange.x, timeRange.y);
 		}
 		
-		Invoke("Spawn", i);
+		Invoke("Spawn", delay);
 	}
 	
 	private void Spawn()
