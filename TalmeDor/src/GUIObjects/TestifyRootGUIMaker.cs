@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 namespace TalmeDor.GUIObjects
@@ -24,7 +23,7 @@ namespace TalmeDor.GUIObjects
         /// </summary>
         public void makeHighestCanvas()
         {
-            Canvas[] allCanvases = Array.ConvertAll(FindObjectsOfType(typeof(Canvas)) as Canvas[], component => (Canvas)component);
+            Canvas[] allCanvases = FindObjectsOfType(typeof(Canvas)) as Canvas[];
             
             int maxZ = 0;
 
