@@ -62,13 +62,13 @@ namespace TalmeDor.Common
 					Application.platform != RuntimePlatform.WindowsWebPlayer &&
 					Application.platform != RuntimePlatform.OSXWebPlayer)
 			{
-				XmlSerializer invitesSerialiser = new XmlSerializer(typeof(T));
+				XmlSerializer serialiser = new XmlSerializer(typeof(T));
 				bool shouldSave = false;
 				using (FileStream fileStream = File.Open(getPathToStorageFile(), FileMode.Open))
 				{
 					try
 					{
-						ObjectToSerialse = (T)invitesSerialiser.Deserialize(fileStream);
+						ObjectToSerialse = (T)serialiser.Deserialize(fileStream);
 					}
 					catch(Exception e)
 					{
@@ -110,7 +110,7 @@ namespace TalmeDor.Common
             {
                 if (ObjectToSerialse != null)
                 {
-                    XmlSerializer invitesSerialiser = new XmlSerializer(typeof(T));
+                    XmlSerializer serialiser = new XmlSerializer(typeof(T));
 
                     if (!Directory.Exists(_storeDirectory))
                     {
@@ -123,7 +123,7 @@ namespace TalmeDor.Common
                     {
                         try
                         {
-                            invitesSerialiser.Serialize(fileStream, ObjectToSerialse);
+                            serialiser.Serialize(fileStream, ObjectToSerialse);
                         }
                         catch (IOException e)
                         {
