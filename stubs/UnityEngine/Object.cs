@@ -89,7 +89,7 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             if (original is ScriptableObject so)
             {
-                var copy = (ScriptableObject)ScriptableObject.CreateInstance(so.GetType(), false);
+                var copy = ScriptableObject.CreateInstance(so.GetType(), false);
                 map[so] = copy;
                 CopyFields(so, copy, map);
                 copy.name = so.name + "(Clone)";
