@@ -263,9 +263,9 @@ public class Player : MonoBehaviour
                 {
                     grounded = true;
                     // spring force
-                    float Delta = 1f - (hit.distance / suspensionLength);
+                    float compression = 1f - (hit.distance / suspensionLength);
                     // Force at each corner, so uneven compression also levels the body.
-                    rigidbody.AddForceAtPosition(suspension[i].up * springCurve.Evaluate(Delta) * suspensionForce, suspension[i].position);
+                    rigidbody.AddForceAtPosition(suspension[i].up * springCurve.Evaluate(compression) * suspensionForce, suspension[i].position);
 
                     groundNormal += hit.normal;
                     groundContacts++;
