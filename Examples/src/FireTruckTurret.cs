@@ -24,10 +24,7 @@ public class FireTruckTurret : MonoBehaviour
         RaycastHit hit;
         Ray raycast = Camera.main.ScreenPointToRay(UICrosshair.position);
         // Aims 250 units along the crosshair ray when nothing is hit.
-        Vector3 point = raycast.origin + raycast.direction * 250f;
-        Vector3 destination = point;
-
-        destination = point;
+        Vector3 destination = raycast.origin + raycast.direction * 250f;
         if (Physics.Raycast(raycast, out hit, 250f, 2049))
         {
             destination = hit.point;
