@@ -25,7 +25,7 @@ public class FireTruckTurret : MonoBehaviour
         Ray raycast = Camera.main.ScreenPointToRay(UICrosshair.position);
         // Aims 250 units along the crosshair ray when nothing is hit.
         Vector3 destination = raycast.origin + raycast.direction * 250f;
-        if (Physics.Raycast(raycast, out hit, 250f, 2049))
+        if (Physics.Raycast(raycast, out hit, 250f, Globals.shootableLayer))
         {
             destination = hit.point;
         }
