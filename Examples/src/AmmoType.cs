@@ -57,7 +57,7 @@ public class AmmoType : ScriptableObject
     {
         // The visual prefab must carry a Bullet component, or GetComponent returns null and Setup
         // throws.
-        var bullet = Instantiate(visual, from, Quaternion.LookRotation((to - from).normalized)) as GameObject; ;
+        var bullet = Instantiate(visual, from, Quaternion.LookRotation((to - from).normalized)) as GameObject;
         bullet.GetComponent<Bullet>().Setup(this, to);
         Destroy(bullet, 5);
     }
