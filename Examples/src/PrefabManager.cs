@@ -25,9 +25,9 @@ public class PrefabManager : MonoBehaviour
 	public GameObject leaves;
 	public GameObject marketStuff;
 	
-	private GameObject GetSpawnable(Spawnable obj)
+	private GameObject GetSpawnable(Spawnable spawnable)
 	{
-		switch(obj)
+		switch(spawnable)
 		{
 			case Spawnable.CollectEffect: return collectEffect;
 			case Spawnable.BlueLight: return blueLight;
@@ -57,14 +57,14 @@ public class PrefabManager : MonoBehaviour
 		instance = this;
 	}
 	
-	public static GameObject Spawn(Spawnable obj, Vector3 position)
+	public static GameObject Spawn(Spawnable spawnable, Vector3 position)
 	{
-		return Instantiate(instance.GetSpawnable(obj), position, Quaternion.identity) as GameObject;
+		return Instantiate(instance.GetSpawnable(spawnable), position, Quaternion.identity) as GameObject;
 	}
 	
-	public static GameObject Spawn(Spawnable obj, Vector3 position, Transform parent)
+	public static GameObject Spawn(Spawnable spawnable, Vector3 position, Transform parent)
 	{
-		GameObject g = Spawn(obj, position);
+		GameObject g = Spawn(spawnable, position);
 		// Setting parent after spawning keeps the world position.
 		g.transform.parent = parent;
 		return g;
